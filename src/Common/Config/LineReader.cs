@@ -1,0 +1,29 @@
+using System;
+using System.IO;
+
+namespace KeyboardOverdrive.Common.Config {
+    class LineReader : StreamReader {
+        public LineReader(String filePath)
+            : base(filePath) {
+        }
+
+        public override string ReadLine() {
+            String str = null;
+
+            while(!EndOfStream) {
+                Char c = Convert.ToChar(Peek());
+                if(c == '\n') {
+                    Read();
+                    break;
+                }
+                if(str == null) {
+                    str = "" + Convert.ToChar(c);
+                } else {
+                    str += "" + Convert.ToChar(c);
+                }
+                Read();
+            }
+            return str;
+        }
+    }
+}

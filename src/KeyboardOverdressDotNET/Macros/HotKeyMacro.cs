@@ -1,0 +1,42 @@
+using System.Windows.Forms;
+using KeyboardOverdrive.Common;
+using KeyboardOverdrive.Classes;
+using KeyboardOverdrive.Controls;
+
+namespace KeyboardOverdrive.Macros
+{
+    public abstract class HotKeyMacro : Macro
+    {
+        #region Hot Keys
+
+        public Keys HotKey { get; set; }
+        public Keys Modifiers { get; set; }
+
+        #endregion
+
+        public HotKeyMacro(Keys hotKey, Keys modifiers)
+        {
+            this.HotKey = hotKey;
+            this.Modifiers = modifiers;
+        }
+
+        protected abstract void OnHotKey();
+
+        protected override void HookManager_KeyDown(object sender, KeyEventArgs e)
+        {
+            #region Hot Key
+
+            if (e.KeyCode == HotKey && e.Modifiers == Modifiers)
+            {
+                e.Handled = true;
+                OnHotKey();
+            }
+
+            #endregion
+        }
+
+        protected override void HookManager_KeyUp(object sender, KeyEventArgs e)
+        {
+        }
+    }
+}
