@@ -33,6 +33,8 @@ namespace KeyboardOverdrive.Panels
             foreach (Control control in propertyGrid1.Controls)
                 if (control.GetType().Name.Equals("PropertyGridView"))
                     propertyGridViewControl = control;
+                else if (control.Controls.Count > 0 && control.Controls[0].GetType().Name.Equals("PropertyGridView"))
+                    propertyGridViewControl = control.Controls[0]; // Mono keeps the view inside a border control
 
             return propertyGridViewControl;
         }
