@@ -38,5 +38,37 @@ namespace KeyboardOverdrive.Macros
         protected override void HookManager_KeyUp(object sender, KeyEventArgs e)
         {
         }
+
+        #region Other input (a hot key macro listens to the keyboard only)
+
+        protected override void Mouse_MouseDown(object sender, MouseEventArgs e)
+        {
+        }
+
+        protected override void Mouse_MouseUp(object sender, MouseEventArgs e)
+        {
+        }
+
+        protected override void Mouse_MouseMove(object sender, MouseEventArgs e)
+        {
+        }
+
+        protected override void Controller_ButtonChanged(object sender, Common.LuaAPI.GameControllerButtonEventArgs args)
+        {
+        }
+
+        protected override void Controller_PovChanged(object sender, Common.LuaAPI.GameControllerPovEventArgs args)
+        {
+        }
+
+        protected override void Controller_PovDigital(object sender, Common.LuaAPI.GameControllerDigitalPovEventArgs args)
+        {
+        }
+
+        protected override void Controller_AxisChanged(object sender, Common.LuaAPI.GameControllerAnalogEventArgs args)
+        {
+        }
+
+        #endregion
     }
 }

@@ -1,13 +1,12 @@
-using Ini;
 using KeyboardOverdrive.Common;
 using KeyboardOverdrive.Common.LuaAPI;
-using KeyboardOverdrive.Common.Security;
 using KeyboardOverdrive.Controls;
 using KeyboardOverdrive.Forms;
 using KeyboardOverdrive.Macros;
 using KeyboardOverdrive.Monitor;
 using KeyboardOverdrive.Panels;
 using LuaInterface;
+using LuaFunction = NLua.LuaFunction;
 using Microsoft.VisualBasic;
 using System;
 using System.Collections;

@@ -10,20 +10,14 @@ namespace KeyboardOverdrive.Forms
 
     using KeyboardOverdrive.Classes;
     using KeyboardOverdrive.Common.Config;
-    using KeyboardOverdrive.Common.Config.Profiles;
-    using KeyboardOverdrive.Common.Internal;
-    using KeyboardOverdrive.Common.IO;
     using KeyboardOverdrive.Common.LuaAPI;
-    using KeyboardOverdrive.Common.Xml;
     using KeyboardOverdrive.Controls;
     using KeyboardOverdrive.Game;
-    using KeyboardOverdrive.Game.Output;
     using KeyboardOverdrive.Macros;
     using KeyboardOverdrive.Monitor;
     using KeyboardOverdrive.Panels;
 
     using Keys = System.Windows.Forms.Keys;
-    using KeyValuePair = KeyboardOverdrive.Common.Xml.KeyValuePair;
 
     #endregion Using Directives
 

@@ -6,7 +6,6 @@ using KeyboardOverdrive.Common.Config;
 using KeyboardOverdrive.Classes;
 using KeyboardOverdrive.Forms;
 using KeyboardOverdrive.Macros.Serialized;
-using KeyboardOverdrive.Keyboard;
 
 namespace KeyboardOverdrive.Panels
 {

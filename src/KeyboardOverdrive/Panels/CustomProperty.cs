@@ -45,9 +45,18 @@ namespace KeyboardOverdrive.Common.Controls
             private readonly CustomProperty property;
 
             public Descriptor(CustomProperty property)
-                : base(property.Name, new Attribute[] { new CategoryAttribute(property.Category), new DescriptionAttribute(property.Description) })
+                : base(property.Name, new Attribute[] { new CategoryAttribute(CategoryName(property)), new DescriptionAttribute(property.Description) })
             {
                 this.property = property;
+            }
+
+            /// <summary>
+            /// The category, told apart from the property's own name by an invisible character:
+            /// Mono's grid loses a category named as one of its properties.
+            /// </summary>
+            private static string CategoryName(CustomProperty property)
+            {
+                return property.Category == property.Name ? property.Category + "\u200B" : property.Category;
             }
 
             public override Type ComponentType

@@ -23,7 +23,24 @@ namespace KeyboardOverdrive.Common.Controls
         /// <summary>
         /// Whether the grid shows Items.
         /// </summary>
-        public bool ShowCustomProperties { get; set; }
+        public bool ShowCustomProperties
+        {
+            get { return SelectedObject == items; }
+            set { SelectedObject = value ? items : null; }
+        }
+
+        /// <summary>
+        /// The selected item, or the root item while none is selected.
+        /// </summary>
+        public new GridItem SelectedGridItem
+        {
+            get
+            {
+                // .NET's grid answers its root item while none is selected; Mono's answers null then
+                return base.SelectedGridItem ?? (GridItem)typeof(PropertyGrid).GetProperty("RootGridItem", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(this, null);
+            }
+            set { base.SelectedGridItem = value; }
+        }
 
         /// <summary>
         /// Shows Items as they are now.

@@ -22,6 +22,25 @@ namespace KeyboardOverdrive.Common.LuaAPI
             Win32.SendInput(KeyInput((ushort)(key & Keys.KeyCode), 0, isUp ? Win32.KEYEVENTF_KEYUP : 0));
         }
 
+        /// <summary>
+        /// Types the text: each character as Unicode input, a line break as the Enter key.
+        /// </summary>
+        public static void TypeText(string text)
+        {
+            foreach (char character in text.Replace("\r\n", "\n"))
+            {
+                if (character == '\n')
+                {
+                    PressKey(Keys.Return, false);
+                    PressKey(Keys.Return, true);
+                }
+                else
+                {
+                    Win32.SendInput(KeyInput(0, character, Win32.KEYEVENTF_UNICODE), KeyInput(0, character, Win32.KEYEVENTF_UNICODE | Win32.KEYEVENTF_KEYUP));
+                }
+            }
+        }
+
         #endregion
 
         private static Win32.INPUT KeyInput(ushort virtualKey, ushort scan, uint flags)

@@ -3,7 +3,7 @@ using System.Windows.Forms;
 namespace KeyboardOverdrive.Common.Controls
 {
     /// <summary>
-    /// A text column whose cells are edited in a text box that takes several lines.
+    /// A text column whose cells are edited in a text box that takes several lines (Ctrl+Enter starts one).
     /// </summary>
     public class DataGridViewMultilineTextBoxColumn : DataGridViewTextBoxColumn
     {
@@ -21,7 +21,6 @@ namespace KeyboardOverdrive.Common.Controls
                 if (textBox != null)
                 {
                     textBox.Multiline = true;
-                    textBox.AcceptsReturn = true;
                 }
             }
         }

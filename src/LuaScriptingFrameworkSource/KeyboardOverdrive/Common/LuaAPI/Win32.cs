@@ -304,6 +304,24 @@ namespace KeyboardOverdrive.Classes
 
         #region System
 
+        public const uint SPI_SETDESKWALLPAPER = 0x0014;
+        public const uint SPI_GETDESKWALLPAPER = 0x0073;
+        public const uint SPIF_UPDATEINIFILE = 0x01;
+        public const uint SPIF_SENDCHANGE = 0x02;
+        public const uint EWX_LOGOFF = 0;
+
+        [DllImport("user32.dll", CharSet = CharSet.Unicode)]
+        public static extern bool SystemParametersInfo(uint uiAction, uint uiParam, StringBuilder pvParam, uint fWinIni);
+
+        [DllImport("user32.dll", CharSet = CharSet.Unicode)]
+        public static extern bool SystemParametersInfo(uint uiAction, uint uiParam, string pvParam, uint fWinIni);
+
+        [DllImport("user32.dll")]
+        public static extern bool LockWorkStation();
+
+        [DllImport("user32.dll")]
+        public static extern bool ExitWindowsEx(uint uFlags, uint dwReason);
+
         [DllImport("kernel32.dll", CharSet = CharSet.Unicode)]
         private static extern bool GetVolumeInformation(string rootPathName, StringBuilder volumeNameBuffer, int volumeNameSize,
             out uint volumeSerialNumber, out uint maximumComponentLength, out uint fileSystemFlags, StringBuilder fileSystemNameBuffer, int nFileSystemNameSize);
