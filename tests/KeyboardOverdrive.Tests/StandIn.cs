@@ -1,6 +1,10 @@
 using System;
 using System.IO;
 using System.Threading;
+using System.Windows.Forms;
+using KeyboardOverdrive.Common.Config;
+using KeyboardOverdrive.Forms;
+using KeyboardOverdrive.Macros;
 
 namespace KeyboardOverdrive.Tests
 {
@@ -13,6 +17,7 @@ namespace KeyboardOverdrive.Tests
         public static readonly string Folder = Path.Combine(Path.GetTempPath(), "ko-tests-" + Guid.NewGuid().ToString("N"));
         public static readonly string FeedPath = Path.Combine(Folder, "input.txt");
         public static readonly string LogPath = Path.Combine(Folder, "output.txt");
+        public static readonly string JoystickPath = Path.Combine(Folder, "joystick.txt");
 
         private static readonly Thread uiThread;
         private static readonly AutoResetEvent workReady = new AutoResetEvent(false);
@@ -26,6 +31,7 @@ namespace KeyboardOverdrive.Tests
             File.WriteAllText(FeedPath, "");
             Environment.SetEnvironmentVariable("KO_INPUT", FeedPath);
             Environment.SetEnvironmentVariable("KO_OUTPUT", LogPath);
+            Environment.SetEnvironmentVariable("KO_JOYSTICK", JoystickPath);
             Environment.SetEnvironmentVariable("APPDATA", Path.Combine(Folder, "AppData"));
             Environment.SetEnvironmentVariable("SystemDrive", "/");
 
@@ -50,19 +56,56 @@ namespace KeyboardOverdrive.Tests
             uiThread.Start();
         }
 
+        private static ApplicationForm program;
+
         /// <summary>
-        /// Runs the action on the UI thread and rethrows what it throws.
+        /// The program, started as Program.Main starts it, its macros loaded (UI thread only).
+        /// </summary>
+        public static ApplicationForm Program
+        {
+            get
+            {
+                if (program == null)
+                {
+                    Configuration.EnsureUserConfigFolder(Configuration.ConfigFolderPath);
+                    program = new ApplicationForm();
+                    program.Show();
+                    MacroManager.TaskThread.Join();
+                }
+                return program;
+            }
+        }
+
+        /// <summary>
+        /// Runs the action on the UI thread and rethrows what it throws; a minute at most.
         /// </summary>
         public static void Run(Action action)
         {
             work = action;
             failure = null;
             workReady.Set();
-            workDone.WaitOne();
+            if (!workDone.WaitOne(TimeSpan.FromMinutes(1)))
+            {
+                throw new TimeoutException("The UI thread did not finish in a minute (a dialog may be open).");
+            }
             if (failure != null)
             {
                 throw new Exception("On the UI thread: " + failure.Message, failure);
             }
+        }
+
+        /// <summary>
+        /// Lets the UI thread handle its messages and timers for a while (UI thread only).
+        /// </summary>
+        public static void Pump(int milliseconds)
+        {
+            DateTime end = DateTime.Now.AddMilliseconds(milliseconds);
+            do
+            {
+                Application.DoEvents();
+                Thread.Sleep(5);
+            }
+            while (DateTime.Now < end);
         }
 
         /// <summary>
