@@ -20,7 +20,7 @@ namespace LuaInterface
         /// </summary>
         public void RegisterType(string name, Type type)
         {
-            this[name] = new ProxyType(type);
+            DoString("luanet.load_assembly('" + type.Assembly.FullName + "') " + name + " = luanet.import_type('" + type.FullName + "')", "RegisterType");
 
             MethodInfo invoke = typeof(Delegate).IsAssignableFrom(type) ? type.GetMethod("Invoke") : null;
             if (invoke != null && invoke.ReturnType == typeof(void)

@@ -11,6 +11,7 @@ using Xunit;
 
 namespace KeyboardOverdrive.Tests
 {
+    [Collection("Program")]
     public class GridTests
     {
         private static DataGridViewPanel ShowPanel(params DataGridViewColumn[] columns)

@@ -8,6 +8,7 @@ using Xunit;
 
 namespace KeyboardOverdrive.Tests
 {
+    [Collection("Program")]
     public class HookTests
     {
         [Fact]

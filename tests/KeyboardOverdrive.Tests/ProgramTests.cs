@@ -10,6 +10,7 @@ using Xunit;
 
 namespace KeyboardOverdrive.Tests
 {
+    [Collection("Program")]
     public class ProgramTests
     {
         [Fact]

@@ -1,13 +1,30 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using KeyboardOverdrive.Common.Config;
 using KeyboardOverdrive.Forms;
 using KeyboardOverdrive.Macros;
+using Xunit;
 
 namespace KeyboardOverdrive.Tests
 {
+    /// <summary>
+    /// The tests share one program; it is closed when they are done, while the display is still there.
+    /// </summary>
+    [CollectionDefinition("Program")]
+    public class ProgramCollection : ICollectionFixture<ProgramCollection.Closer>
+    {
+        public class Closer : IDisposable
+        {
+            public void Dispose()
+            {
+                StandIn.Run(StandIn.Close);
+            }
+        }
+    }
+
     /// <summary>
     /// Runs test code the way the program runs: on one UI thread (the one that installs the
     /// hooks), with the Windows stand-in's feed and log in a fresh folder, and APPDATA there too.
@@ -54,6 +71,7 @@ namespace KeyboardOverdrive.Tests
             uiThread.IsBackground = true;
             uiThread.SetApartmentState(ApartmentState.STA);
             uiThread.Start();
+
         }
 
         private static ApplicationForm program;
@@ -68,12 +86,45 @@ namespace KeyboardOverdrive.Tests
                 if (program == null)
                 {
                     Configuration.EnsureUserConfigFolder(Configuration.ConfigFolderPath);
+                    ScriptEnvironment("Tests", "first.lua", "print('first')", "second.lua", "print('second')");
                     program = new ApplicationForm();
                     program.Show();
                     MacroManager.TaskThread.Join();
                 }
                 return program;
             }
+        }
+
+        /// <summary>
+        /// Closes the program, if it was started (UI thread only).
+        /// </summary>
+        public static void Close()
+        {
+            if (program != null)
+            {
+                // Mono's tray icon must be hidden before it goes, or its balloon breaks the process's end
+                NotifyIcon trayIcon = (NotifyIcon)typeof(ApplicationForm).GetField("notifyIconSystemTray", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(program);
+                trayIcon.Visible = false;
+                Pump(200);
+                program.Dispose();
+            }
+        }
+
+        /// <summary>
+        /// Creates a script environment's folder under ScriptConsoles: file names and texts, in run order.
+        /// </summary>
+        public static string ScriptEnvironment(string name, params string[] scripts)
+        {
+            string path = Path.Combine(Configuration.ConfigFolderPath + "ScriptConsoles", name);
+            Directory.CreateDirectory(path);
+            string config = "";
+            for (int i = 0; i < scripts.Length; i += 2)
+            {
+                File.WriteAllText(Path.Combine(path, scripts[i]), scripts[i + 1]);
+                config += scripts[i] + "\n";
+            }
+            File.WriteAllText(Path.Combine(path, "lua.config"), config);
+            return path;
         }
 
         /// <summary>
