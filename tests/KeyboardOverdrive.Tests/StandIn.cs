@@ -168,6 +168,18 @@ namespace KeyboardOverdrive.Tests
         }
 
         /// <summary>
+        /// Feeds a press (down and up) of each key, and lets the UI thread take them (UI thread only).
+        /// </summary>
+        public static void Press(params string[] keys)
+        {
+            foreach (string key in keys)
+            {
+                Feed("down " + key, "up " + key);
+            }
+            KeyboardOverdrive.Classes.Win32.GetForegroundWindow();
+        }
+
+        /// <summary>
         /// Returns the log's lines written since the last call.
         /// </summary>
         public static string[] TakeLog()
