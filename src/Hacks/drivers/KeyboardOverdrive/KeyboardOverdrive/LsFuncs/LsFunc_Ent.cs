@@ -786,7 +786,7 @@ namespace KeyboardOverdrive.Macros
         private bool RemapControllerEvent(int buttonID, bool isUpEvent)
         {
             string fromButtonID = ((buttonID + 1)).ToString();
-            if (!remapping.FromInput.EndsWith(fromButtonID))
+            if (!remapping.FromInput.EndsWith(" " + fromButtonID))
             {
                 return false;
             }
@@ -824,9 +824,9 @@ namespace KeyboardOverdrive.Macros
             {
                 displaceX -= 1;
             }
-            if (displaceY < 0)
+            if (displaceY > 0)
             {
-                displaceY += 1;
+                displaceY -= 1;
             }
 
             if ((displaceX != 0) || (displaceY != 0))
@@ -867,6 +867,10 @@ namespace KeyboardOverdrive.Macros
                     Mouse.RightClickMouse(isUpEvent);
                 }
 
+                return true;
+            }
+            else if (remapping.ToDevice.Equals("Nothing"))
+            {
                 return true;
             }
             else if (remapping.ToDevice.Equals("Script"))
