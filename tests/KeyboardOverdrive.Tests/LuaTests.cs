@@ -39,6 +39,64 @@ namespace KeyboardOverdrive.Tests
         }
 
         [Fact]
+        public void ErrorOfAControllerEventHandlerIsShownInItsOwnEnvironment()
+        {
+            StandIn.Run(() =>
+            {
+                LuaEnvironment pad = Start("Pad", "pad.lua", "GameController.ButtonChanged:Add(function(sender, args) error('pad handler failed') end)");
+                LuaEnvironment other = Start("Other", "other.lua", "print('other')");
+                File.WriteAllText(StandIn.JoystickPath, "buttons 0\n");
+                StandIn.Pump(1200);
+                File.WriteAllText(StandIn.JoystickPath, "buttons 1\n");
+                StandIn.Pump(100);
+                File.Delete(StandIn.JoystickPath);
+                StandIn.Pump(100);
+
+                Assert.Contains("pad handler failed", ConsoleText(pad.StudioForm));
+                Assert.Equal("other" + Environment.NewLine, ConsoleText(other.StudioForm));
+                pad.Close();
+                other.Close();
+            });
+        }
+
+        [Fact]
+        public void OpenedScriptsRotateThroughTheFiveRecentLinksOfTheStartPage()
+        {
+            StandIn.Run(() =>
+            {
+                Assert.NotNull(StandIn.Program);
+                foreach (string script in new[] { "first", "second", "first", "second", "second" })
+                {
+                    Assert.True(ApplicationContentPanel.ScriptPage.OpenScriptFile("Tests", script));
+                }
+                ApplicationContentPanel.ScriptPage.Studio.Close();
+
+                string[] links = Enumerable.Range(1, 5).Select(i => Configuration.AppConfigFile.GetString("ScriptLinks", "Link" + i)).ToArray();
+                Assert.Equal(new[] { "Tests\\second.lua", "Tests\\first.lua", "", "", "" }, links);
+                Assert.Equal(new[] { "Tests\\second.lua", "Tests\\first.lua" }, ApplicationContentPanel.StartPage.Controls.OfType<GroupBox>().First()
+                    .Controls.OfType<LinkLabel>().Where(link => link.Visible).Select(link => link.Text));
+            });
+        }
+
+        [Fact]
+        public void ScriptRemappingRunsItsOnExecuteWhenItsKeyIsPressed()
+        {
+            StandIn.Run(() =>
+            {
+                Assert.NotNull(StandIn.Program);
+                LuaNetStudio studio = ApplicationContentPanel.RemappingPage.MacroScriptEnvironment.StudioForm;
+                string script = studio.GetDefaultScriptText("Keyboard.U").Replace("local function OnExecute()\n", "local function OnExecute()\nprint('executed')\n");
+                Configuration.RemappingConfigFile.SaveSerializedObject("Keyboard.U", new KeyboardOverdrive.Macros.Serialized.InputRemapping("Keyboard", "U", "Script", "", false, true,
+                    new System.Collections.Generic.Dictionary<string, string> { { "ScopeName", "<All Programs>" }, { "Events", "Down" }, { "ScriptText", script }, { "MatchDiangleEvents", "False" } }));
+                ApplicationContentPanel.RemappingPage.StartMacroScripts();
+
+                StandIn.Press("U");
+                Assert.EndsWith("executed" + Environment.NewLine, ConsoleText(studio));
+                Configuration.RemappingConfigFile.DeleteObject("Keyboard.U");
+            });
+        }
+
+        [Fact]
         public void ScriptOrderMovesInLuaConfig()
         {
             StandIn.Run(() =>

@@ -123,6 +123,7 @@ namespace KeyboardOverdrive.Panels
                 key = (Keys) Enum.Parse(typeof(Keys), split[split.Length-1]);
             }
             ApplicationForm.Singleton.ChangeTextCaptureKey(key, mod);
+            Configuration.StringCaptureHotKey = comboTree1.Text;
         }
 
 		void LoadScopes()
