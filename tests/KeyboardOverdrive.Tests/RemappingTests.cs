@@ -89,17 +89,11 @@ namespace KeyboardOverdrive.Tests
         /// </summary>
         private static void Capture(RemappingPanel panel, int button, params string[] input)
         {
-            Timer feeder = new Timer { Interval = 50 };
-            feeder.Tick += (sender, e) =>
+            StandIn.WhenOpen<KeyboardOverdrive.DialogForms.CaptureForm>(form => true, form =>
             {
-                if (Application.OpenForms.OfType<KeyboardOverdrive.DialogForms.CaptureForm>().Any())
-                {
-                    feeder.Stop();
-                    StandIn.Press();
-                    StandIn.Feed(input);
-                }
-            };
-            feeder.Start();
+                StandIn.Press();
+                StandIn.Feed(input);
+            });
             panel.Controls.OfType<ToolStrip>().Single().Items[button].PerformClick();
             StandIn.Pump(200);
         }

@@ -45,21 +45,14 @@ namespace KeyboardOverdrive.Tests
         /// </summary>
         private static void Answer(string title, string text, string button)
         {
-            Timer answer = new Timer { Interval = 50 };
-            answer.Tick += (sender, e) =>
+            StandIn.WhenOpen<Form>(form => form.Text == title && form.Visible, dialog =>
             {
-                Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(form => form.Text == title && form.Visible);
-                if (dialog != null)
+                if (text != null)
                 {
-                    answer.Stop();
-                    if (text != null)
-                    {
-                        dialog.Controls.OfType<TextBox>().Single().Text = text;
-                    }
-                    Control<Button>(dialog, button).PerformClick();
+                    dialog.Controls.OfType<TextBox>().Single().Text = text;
                 }
-            };
-            answer.Start();
+                Control<Button>(dialog, button).PerformClick();
+            });
         }
 
         [Fact]

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -165,6 +166,24 @@ namespace KeyboardOverdrive.Tests
         public static void Feed(params string[] lines)
         {
             File.AppendAllText(FeedPath, string.Join("\n", lines) + "\n");
+        }
+
+        /// <summary>
+        /// Acts on the first open form that matches as soon as there is one, such as a dialog (UI thread only).
+        /// </summary>
+        public static void WhenOpen<T>(Func<T, bool> match, Action<T> act) where T : Form
+        {
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 50 };
+            timer.Tick += (sender, e) =>
+            {
+                T form = Application.OpenForms.OfType<T>().FirstOrDefault(match);
+                if (form != null)
+                {
+                    timer.Stop();
+                    act(form);
+                }
+            };
+            timer.Start();
         }
 
         /// <summary>

@@ -127,18 +127,11 @@ namespace KeyboardOverdrive.Tests
             {
                 Assert.NotNull(StandIn.Program);
                 Clipboard.SetText("Kind regards, Ann");
-                Timer answer = new Timer { Interval = 50 };
-                answer.Tick += (sender, e) =>
+                StandIn.WhenOpen<TextDialog>(dialog => true, dialog =>
                 {
-                    TextDialog dialog = Application.OpenForms.OfType<TextDialog>().FirstOrDefault();
-                    if (dialog != null)
-                    {
-                        answer.Stop();
-                        dialog.Controls.OfType<TextBox>().Single().Text = "kr";
-                        dialog.DialogResult = DialogResult.OK;
-                    }
-                };
-                answer.Start();
+                    dialog.Controls.OfType<TextBox>().Single().Text = "kr";
+                    dialog.DialogResult = DialogResult.OK;
+                });
                 StandIn.TakeLog();
 
                 StandIn.Feed("down LControlKey", "down LMenu");
