@@ -108,14 +108,16 @@ namespace KeyboardOverdrive.Controls
 
         private void Output_MouseDoubleClick(object sender, MouseEventArgs e)
         {
+            string text = output.Text;
             int index = output.GetCharIndexFromPosition(e.Location);
-            int lineNumber = output.GetLineFromCharIndex(index);
-            if (lineNumber < 0 || lineNumber >= output.Lines.Length)
+            if (text.Length == 0)
             {
                 return;
             }
 
-            Match match = errorLocation.Match(output.Lines[lineNumber]);
+            int start = text.LastIndexOf('\n', Math.Max(0, Math.Min(index, text.Length) - 1)) + 1;
+            int end = text.IndexOf('\n', start);
+            Match match = errorLocation.Match(text.Substring(start, (end < 0 ? text.Length : end) - start));
             if (match.Success && ErrorClick != null)
             {
                 ErrorClick(Path.GetFileName(match.Groups[1].Value), int.Parse(match.Groups[2].Value));

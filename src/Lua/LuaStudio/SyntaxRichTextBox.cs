@@ -287,6 +287,15 @@ namespace KeyboardOverdrive.Controls
 
         #region Overrides
 
+        /// <summary>
+        /// Colours the text again once the editor is on screen (Mono drops colours given before).
+        /// </summary>
+        protected override void OnHandleCreated(EventArgs e)
+        {
+            base.OnHandleCreated(e);
+            Highlight();
+        }
+
         protected override void OnTextChanged(EventArgs e)
         {
             if (highlighting)
