@@ -128,6 +128,12 @@ namespace KeyboardOverdrive.Tests
                 All<Button>(settings).Single(button => button.Name == "buttonRenameScope").PerformClick();
                 Assert.Equal(new[] { "Play", "Play.doom" }, Configuration.ScopesConfigFile.GetDirectory("").Where(n => n.StartsWith("Play") || n.StartsWith("Games")));
                 Assert.Equal("Play", ((StringSubstitution)Configuration.StringSubstitutionConfigFile.GetDeserializedObject("gg")).Properties["ScopeName"]);
+                foreach (Control tab in new Control[] { ApplicationContentPanel.StringSubstitutionPage, ApplicationContentPanel.RemappingPage })
+                {
+                    ToolStripComboBox filter = (ToolStripComboBox)tab.GetType().GetField("toolStripComboBoxScopeFilter", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(tab);
+                    Assert.Contains("Play", filter.Items.Cast<object>());
+                    Assert.DoesNotContain("Games", filter.Items.Cast<object>());
+                }
 
                 scopes.SelectedItem = "Play";
                 Answer("Delete Scope", null, "OK");

@@ -76,6 +76,7 @@ namespace KeyboardOverdrive.Panels
             LoadScopes();
             Configuration.ScopesConfigFile.FileAddOrUpdate += new TextHandler(ScopesConfigFile_Updated);
             Configuration.ScopesConfigFile.FileDeleted += new TextHandler(ScopesConfigFile_Updated);
+            Configuration.ScopesConfigFile.FileRename += new TextHandler(ScopesConfigFile_Updated);
         }
 
         private void GridView_DataError(object sender, DataGridViewDataErrorEventArgs e)

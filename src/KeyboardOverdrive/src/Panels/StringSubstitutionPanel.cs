@@ -279,6 +279,7 @@ namespace KeyboardOverdrive.Panels {
 
 			Common.Config.Configuration.ScopesConfigFile.FileAddOrUpdate += ScopesConfigFile_Updated;
 			Common.Config.Configuration.ScopesConfigFile.FileDeleted += ScopesConfigFile_Updated;
+			Common.Config.Configuration.ScopesConfigFile.FileRename += ScopesConfigFile_Updated;
 		}
 
 		private void GridView_DataError(object sender, DataGridViewDataErrorEventArgs e)
