@@ -214,7 +214,7 @@ namespace KeyboardOverdrive.Common.Config
             {
                 entries.Clear();
             }
-            catch (EndOfStreamException)
+            catch (IOException)
             {
                 entries.Clear();
             }
