@@ -182,6 +182,7 @@ namespace KeyboardOverdrive.Tests
             StandIn.Run(() =>
             {
                 Assert.NotNull(StandIn.Program);
+                SettingsTests.Control<CheckBox>(ApplicationContentPanel.ConfigPage, "Disable sticky key feature").Checked = false;
                 StandIn.Pump(1100);
                 StandIn.TakeLog();
                 StandIn.Press("LControlKey", "LControlKey", "K");

@@ -20,7 +20,7 @@ namespace KeyboardOverdrive.Tests
             Configuration.ScopesConfigFile.SaveSerializedObject(scope + "." + program.Name, program);
         }
 
-        private static T Control<T>(Control parent, string text) where T : Control
+        internal static T Control<T>(Control parent, string text) where T : Control
         {
             return All<T>(parent).FirstOrDefault(control => control.Text == text);
         }

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using KeyboardOverdrive.Common.Config;
@@ -88,6 +87,8 @@ namespace KeyboardOverdrive.Tests
                 {
                     Configuration.EnsureUserConfigFolder(Configuration.ConfigFolderPath);
                     ScriptEnvironment("Tests", "first.lua", "print('first')", "second.lua", "print('second')");
+                    // saved by an earlier run, the setting is applied while the panels load
+                    Configuration.DisableStickyKeys = true;
                     program = new ApplicationForm();
                     program.Show();
                     MacroManager.TaskThread.Join();
@@ -103,10 +104,8 @@ namespace KeyboardOverdrive.Tests
         {
             if (program != null)
             {
-                // Mono's tray icon must be hidden before it goes, or its balloon breaks the process's end
-                NotifyIcon trayIcon = (NotifyIcon)typeof(ApplicationForm).GetField("notifyIconSystemTray", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(program);
-                trayIcon.Visible = false;
-                Pump(200);
+                KeyboardOverdrive.Program.ExitForced = true;
+                program.Close();
                 program.Dispose();
             }
         }

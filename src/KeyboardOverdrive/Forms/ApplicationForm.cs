@@ -55,6 +55,8 @@ namespace KeyboardOverdrive.Forms
                 Keyboard.Init();
                 Window.Init();
 
+                this.StickyKeysMacro = new StickyKeys(this.components) { Enabled = true };
+
                 this.ContentPanel.InitializePanels();
                 MacroManager.InitializeEventHandlers();
 
@@ -67,8 +69,6 @@ namespace KeyboardOverdrive.Forms
                                {
                                    Enabled = false 
                                };
-
-                this.StickyKeysMacro = new StickyKeys(this.components) { Enabled = true };
 
                 this.textCapture = new TextCaptureMacro(Keys.Z, Keys.Control | Keys.Alt) { Enabled = true };
 
@@ -307,6 +307,7 @@ namespace KeyboardOverdrive.Forms
         /// </summary>
         private void ApplicationForm_FormClosed(object sender, FormClosedEventArgs e)
         {
+            this.notifyIconSystemTray.Dispose();
             if (Program.ExitRestart)
             {
                 VistaSecurity.Restart();
