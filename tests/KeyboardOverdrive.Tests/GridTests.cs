@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using KeyboardOverdrive.Common.Controls;
 using KeyboardOverdrive.Controls;
@@ -117,9 +116,9 @@ namespace KeyboardOverdrive.Tests
                 panel.Rows.Add(false, "Controller [Button 2]");
                 panel.Rows.Add(false, null);
 
-                Assert.Equal("Keyboard [Shift-Ctrl-A]", Pick(grid, 1, new[] { "Shift", "Ctrl" }, "Keyboard", "A"));
-                Assert.Equal("Controller [Button 3]", Pick(grid, 1, new string[0], "Controller", "Buttons", "Button 3"));
-                Assert.Equal("Controller [POV UpLeft]", Pick(grid, 1, new string[0], "Controller", "POV", "POV UpLeft"));
+                Assert.Equal("Keyboard [Shift-Ctrl-A]", Pick(grid, 1, 1, new[] { "Shift", "Ctrl" }, "Keyboard", "A"));
+                Assert.Equal("Controller [Button 3]", Pick(grid, 1, 1, new string[0], "Controller", "Buttons", "Button 3"));
+                Assert.Equal("Controller [POV UpLeft]", Pick(grid, 1, 1, new string[0], "Controller", "POV", "POV UpLeft"));
 
                 grid.CurrentCell = grid[1, 1];
                 grid.BeginEdit(true);
@@ -143,9 +142,9 @@ namespace KeyboardOverdrive.Tests
         /// <summary>
         /// Edits the cell as a user would: checks the modifiers, selects the node and presses Enter.
         /// </summary>
-        private static string Pick(DataGridViewEx grid, int row, string[] modifiers, params string[] path)
+        internal static string Pick(DataGridViewEx grid, int column, int row, string[] modifiers, params string[] path)
         {
-            grid.CurrentCell = grid[1, row];
+            grid.CurrentCell = grid[column, row];
             grid.BeginEdit(true);
             ExpandingTreeView tree = Tree(grid);
             foreach (CheckBox box in Find<CheckBox>(tree.Parent))
@@ -160,8 +159,8 @@ namespace KeyboardOverdrive.Tests
                 nodes = node.Nodes;
             }
             tree.SelectedNode = node;
-            typeof(Control).GetMethod("OnKeyDown", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(tree, new object[] { new KeyEventArgs(Keys.Enter) });
-            return (string)grid[1, row].Value;
+            StandIn.Key(tree, Keys.Enter);
+            return (string)grid[column, row].Value;
         }
 
         private static ExpandingTreeView Tree(DataGridViewEx grid)

@@ -1,8 +1,10 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using KeyboardOverdrive.Common.Config;
+using KeyboardOverdrive.Common.Controls;
 using KeyboardOverdrive.Common.LuaAPI;
 using KeyboardOverdrive.Macros;
 using KeyboardOverdrive.Macros.Serialized;
@@ -81,6 +83,42 @@ namespace KeyboardOverdrive.Tests
                 row.Cells[2].Selected = true;
                 panel.GridView.DeleteSelectedRows();
                 Assert.Null(Configuration.RemappingConfigFile.GetDeserializedObject("Keyboard.Shift-N"));
+            });
+        }
+
+        [Fact]
+        public void InputsPickedInTheTabThenTickedAreSavedAndTheEventsChoiceActs()
+        {
+            StandIn.Run(() =>
+            {
+                Assert.NotNull(StandIn.Program);
+                RemappingPanel panel = ApplicationContentPanel.RemappingPage;
+                ApplicationContentPanel.Singleton.SelectRemappingTab();
+                DataGridViewEx grid = panel.GridView;
+                GridTests.Pick(grid, 2, grid.NewRowIndex, new string[0], "Keyboard", "J");
+                DataGridViewRow row = grid.Rows.Cast<DataGridViewRow>().Single(r => "Keyboard [J]".Equals(r.Cells[2].Value));
+                GridTests.Pick(grid, 3, row.Index, new string[0], "Keyboard", "K");
+                grid.CurrentCell = row.Cells[0];
+                StandIn.Key(grid, Keys.Space);
+                grid.CurrentCell = row.Cells[2];
+                Assert.True(Macro("Keyboard.J").Enabled);
+
+                PropertyGrid sheet = panel.Controls.OfType<DataGridViewPanel>().Single().PropertyGrid;
+                GridItem root = sheet.SelectedGridItem;
+                while (root.Parent != null)
+                {
+                    root = root.Parent;
+                }
+                GridItem events = root.GridItems.Cast<GridItem>().SelectMany(category => category.GridItems.Cast<GridItem>()).Single(item => item.Label == "Events");
+                events.PropertyDescriptor.SetValue(sheet.SelectedObject, "Down");
+                typeof(PropertyGrid).GetMethod("OnPropertyValueChanged", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(sheet, new object[] { new PropertyValueChangedEventArgs(events, "Down and Up") });
+                StandIn.TakeLog();
+                StandIn.Press("J");
+                Assert.Equal(new[] { "send down K", "swallowed down J", "swallowed up J" }, StandIn.TakeLog());
+
+                grid.ClearSelection();
+                row.Cells[2].Selected = true;
+                grid.DeleteSelectedRows();
             });
         }
 

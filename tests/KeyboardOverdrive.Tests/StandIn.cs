@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using KeyboardOverdrive.Common.Config;
@@ -195,6 +196,19 @@ namespace KeyboardOverdrive.Tests
                 Feed("down " + key, "up " + key);
             }
             KeyboardOverdrive.Classes.Win32.GetForegroundWindow();
+        }
+
+        /// <summary>
+        /// Delivers a key press to the focused control as the message loop does: the control and
+        /// the form or grid around it may take it first (UI thread only).
+        /// </summary>
+        public static void Key(Control control, Keys key)
+        {
+            Message message = Message.Create(control.Handle, 0x100, (IntPtr)(int)key, IntPtr.Zero);
+            if (control.PreProcessControlMessage(ref message) != PreProcessControlState.MessageProcessed)
+            {
+                typeof(Control).GetMethod("WndProc", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { message });
+            }
         }
 
         /// <summary>

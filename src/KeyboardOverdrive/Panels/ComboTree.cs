@@ -41,6 +41,7 @@ namespace KeyboardOverdrive.Controls
             tree.Dock = DockStyle.Fill;
             tree.NodeMouseDoubleClick += Tree_NodeMouseDoubleClick;
             tree.KeyDown += Tree_KeyDown;
+            tree.PreviewKeyDown += Tree_PreviewKeyDown;
             modifierPanel.Dock = DockStyle.Top;
             modifierPanel.AutoSize = true;
             dropDown.BorderStyle = BorderStyle.FixedSingle;
@@ -106,6 +107,18 @@ namespace KeyboardOverdrive.Controls
         }
 
         #endregion
+
+        /// <summary>
+        /// The drop-down goes with the control from the surface it is shown on.
+        /// </summary>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                dropDown.Dispose();
+            }
+            base.Dispose(disposing);
+        }
 
         #region Public methods
 
@@ -207,6 +220,14 @@ namespace KeyboardOverdrive.Controls
         private void Tree_NodeMouseDoubleClick(object sender, TreeNodeMouseClickEventArgs e)
         {
             Pick(e.Node);
+        }
+
+        /// <summary>
+        /// Enter and Escape go to the tree, not to the form or grid it is shown on.
+        /// </summary>
+        private void Tree_PreviewKeyDown(object sender, PreviewKeyDownEventArgs e)
+        {
+            e.IsInputKey = e.KeyCode == Keys.Enter || e.KeyCode == Keys.Escape;
         }
 
         private void Tree_KeyDown(object sender, KeyEventArgs e)

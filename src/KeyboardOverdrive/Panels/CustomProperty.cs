@@ -51,12 +51,12 @@ namespace KeyboardOverdrive.Common.Controls
             }
 
             /// <summary>
-            /// The category, told apart from the property's own name by an invisible character:
+            /// The category, told apart from the properties' names by an invisible character:
             /// Mono's grid loses a category named as one of its properties.
             /// </summary>
             private static string CategoryName(CustomProperty property)
             {
-                return property.Category == property.Name ? property.Category + "\u200B" : property.Category;
+                return property.Category + "\u200B";
             }
 
             public override Type ComponentType

@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Reflection;
 using System.Windows.Forms;
 using KeyboardOverdrive.Common.Controls;
 using KeyboardOverdrive.Controls;
@@ -51,6 +52,17 @@ namespace WindowsApplicationTest.Controls
             public override Type FormattedValueType
             {
                 get { return typeof(string); }
+            }
+
+            public override void DetachEditingControl()
+            {
+                base.DetachEditingControl();
+                // Mono's base cell leaves its editing control attached; its own cells let it go like this
+                PropertyInfo editingControl = typeof(DataGridView).GetProperty("EditingControlInternal", BindingFlags.Instance | BindingFlags.NonPublic);
+                if (editingControl != null)
+                {
+                    editingControl.SetValue(DataGridView, null, null);
+                }
             }
 
             protected override void Paint(Graphics graphics, Rectangle clipBounds, Rectangle cellBounds, int rowIndex, DataGridViewElementStates cellState, object value, object formattedValue, string errorText, DataGridViewCellStyle cellStyle, DataGridViewAdvancedBorderStyle advancedBorderStyle, DataGridViewPaintParts paintParts)
