@@ -63,6 +63,7 @@ namespace KeyboardOverdrive.Panels
 
             foreach (LuaEnvironment environment in listBoxEnvironmentSelect.Environments)
                 environment.StudioForm.PageLoaded += StudioForm_PageLoaded;
+            QuickStartInternal.EntriesChanged += delegate { LoadQuickStartList(); };
         }
 
         void StudioForm_PageLoaded(object sender, TextArgs args)
@@ -523,7 +524,7 @@ namespace KeyboardOverdrive.Panels
                 return;
             }
 
-            File.Create(path + Path.DirectorySeparatorChar + "lua.config");
+            File.Create(path + Path.DirectorySeparatorChar + "lua.config").Close();
 
             LuaEnvironment environment = listBoxEnvironmentSelect.AddScriptEnvironment(path);
             environment.StudioForm.PageLoaded += StudioForm_PageLoaded;
@@ -571,6 +572,11 @@ namespace KeyboardOverdrive.Panels
 
         public void LuaRename_Click()
         {
+            LuaRename_Click(false);
+        }
+
+        private void LuaRename_Click(bool wasRunning)
+        {
             object selected = listBoxEnvironmentSelect.SelectedItem;
             if (!(selected is string))
                 return;
@@ -589,6 +595,7 @@ namespace KeyboardOverdrive.Panels
 
                 environment.StudioForm.StopEnvironment();
             }
+            runningState |= wasRunning;
 
             NameInputForm inputForm = new NameInputForm("Rename Environment",
                 "Enter a new name for this script environment", (string)selected);
@@ -598,7 +605,7 @@ namespace KeyboardOverdrive.Panels
                 if (inputForm.NameText.Equals(""))
                 {
                     MessageBox.Show(ApplicationForm.Singleton, "Invalid script name, name can't be blank", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
-                    LuaRename_Click(); // recursive
+                    LuaRename_Click(runningState); // recursive
                     return;
                 }
 
@@ -614,7 +621,7 @@ namespace KeyboardOverdrive.Panels
                 if (Directory.Exists(newFullPath))
                 {
                     MessageBox.Show(ApplicationForm.Singleton, "A script environment with that name already exists", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
-                    LuaRename_Click(); // recursive
+                    LuaRename_Click(runningState); // recursive
                     return;
                 }
                 

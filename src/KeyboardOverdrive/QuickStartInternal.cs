@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using KeyboardOverdrive.Forms;
 
@@ -25,6 +26,19 @@ namespace KeyboardOverdrive.Common.LuaAPI
         public static List<QuickStartEntry> Entries
         {
             get { return entries; }
+        }
+
+        /// <summary>
+        /// Raised when an environment's quick starts were registered or unregistered, or went with its Lua state.
+        /// </summary>
+        public static event EventHandler EntriesChanged;
+
+        internal static void RaiseEntriesChanged()
+        {
+            if (EntriesChanged != null)
+            {
+                EntriesChanged(null, EventArgs.Empty);
+            }
         }
     }
 }

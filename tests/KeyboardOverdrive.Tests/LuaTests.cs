@@ -97,6 +97,68 @@ namespace KeyboardOverdrive.Tests
         }
 
         [Fact]
+        public void EditorPagesKeepTheirTextWhenAPageIsAddedAndAfterARestart()
+        {
+            StandIn.Run(() =>
+            {
+                LuaEnvironment environment = Start("Pages", "one.lua", "print('one')", "two.lua", "print('two')\nprint('2')");
+                LuaNetStudio studio = environment.StudioForm;
+                studio.Show();
+                ToolStrip toolbar = studio.Controls.OfType<ToolStrip>().Single(strip => strip.Items.OfType<ToolStripComboBox>().Any());
+                ToolStripComboBox select = toolbar.Items.OfType<ToolStripComboBox>().Single();
+                select.SelectedIndex = 1;
+                StandIn.Type(select.ComboBox, "three\r");
+                Assert.Equal("three.lua", select.Text);
+                select.SelectedIndex = 1;
+                Assert.Equal("print('two')\nprint('2')", studio.Editor.Text);
+
+                toolbar.Items.Cast<ToolStripItem>().Single(item => item.Text == "Restart").PerformClick();
+                Assert.Equal("print('two')\nprint('2')", studio.Editor.Text);
+                studio.Editor.Select(studio.Editor.TextLength, 0);
+                studio.Editor.SelectedText = "\nprint('end')";
+                toolbar.Items.Cast<ToolStripItem>().Single(item => item.Text == "Save Script").PerformClick();
+                Assert.Equal("print('two')\nprint('2')\nprint('end')", File.ReadAllText(Path.Combine(environment.StudioForm.ScriptPath, "two.lua")).Replace(Environment.NewLine, "\n"));
+                environment.Close();
+            });
+        }
+
+        [Fact]
+        public void EnvironmentAddedInTheTabListsTheQuickStartsOfItsRunAndRunsAgainAfterAMistakenRename()
+        {
+            StandIn.Run(() =>
+            {
+                Assert.NotNull(StandIn.Program);
+                LuaScriptPanel panel = ApplicationContentPanel.ScriptPage;
+                SettingsTests.Answer("Add Environment", null, "OK", "Add Environment", "Quick", "OK");
+                panel.LuaAdd_Click();
+                string path = Path.Combine(Configuration.ConfigFolderPath + "ScriptConsoles", "Quick");
+                File.WriteAllText(Path.Combine(path, "qa.lua"), "function qa() print('qa ran') end\nQuickStartRegister('qa')");
+                File.AppendAllText(Path.Combine(path, "lua.config"), "qa.lua\n");
+                panel.Controls.Find("listBoxEnvironmentSelect", true).OfType<ListBox>().Single().SelectedItem = "Quick";
+                ListBox quickLaunch = panel.Controls.Find("listBoxQuickLaunch", true).OfType<ListBox>().Single();
+                ToolStrip toolbar = panel.Controls.Find("toolStrip1", true).OfType<ToolStrip>().Single();
+                LuaNetStudio studio = panel.Studio;
+
+                toolbar.Items.Cast<ToolStripItem>().Single(item => item.Text == "Restart Environment").PerformClick();
+                Assert.Equal(new[] { "qa" }, quickLaunch.Items.Cast<string>());
+                quickLaunch.SelectedIndex = 0;
+                StandIn.Type(quickLaunch, "\r");
+                Assert.EndsWith("qa ran" + Environment.NewLine, ConsoleText(studio));
+                toolbar.Items.Cast<ToolStripItem>().Single(item => item.Text == "Disable Environment").PerformClick();
+                Assert.Empty(quickLaunch.Items);
+
+                toolbar.Items.Cast<ToolStripItem>().Single(item => item.Text == "Disable Environment").PerformClick();
+                SettingsTests.Answer("Rename Script Environment", null, "OK", "Rename Environment", "", "OK", "Error", null, "OK", "Rename Environment", "Quicker", "OK");
+                panel.LuaRename_Click();
+                Assert.True(studio.IsLuaRunning);
+                Assert.Equal(new[] { "qa" }, quickLaunch.Items.Cast<string>());
+
+                SettingsTests.Answer("Remove Settings", null, "OK");
+                panel.LuaRemove_Click();
+            });
+        }
+
+        [Fact]
         public void ScriptOrderMovesInLuaConfig()
         {
             StandIn.Run(() =>

@@ -41,17 +41,26 @@ namespace KeyboardOverdrive.Tests
         }
 
         /// <summary>
-        /// Answers the next dialog with the title: types the text into it, if any, and presses the button.
+        /// Answers the next dialogs in order, each given by its title, the text to type into it (or null) and the button to press.
         /// </summary>
-        private static void Answer(string title, string text, string button)
+        internal static void Answer(params string[] dialogs)
         {
-            StandIn.WhenOpen<Form>(form => form.Text == title && form.Visible, dialog =>
+            Answer(null, dialogs);
+        }
+
+        private static void Answer(Form answered, string[] dialogs)
+        {
+            StandIn.WhenOpen<Form>(form => form != answered && form.Text == dialogs[0] && form.Visible, dialog =>
             {
-                if (text != null)
+                if (dialogs[1] != null)
                 {
-                    dialog.Controls.OfType<TextBox>().Single().Text = text;
+                    dialog.Controls.OfType<TextBox>().Single().Text = dialogs[1];
                 }
-                Control<Button>(dialog, button).PerformClick();
+                Control<Button>(dialog, dialogs[2]).PerformClick();
+                if (dialogs.Length > 3)
+                {
+                    Answer(dialog, dialogs.Skip(3).ToArray());
+                }
             });
         }
 

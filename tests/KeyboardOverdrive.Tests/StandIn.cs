@@ -204,7 +204,23 @@ namespace KeyboardOverdrive.Tests
         /// </summary>
         public static void Key(Control control, Keys key)
         {
-            Message message = Message.Create(control.Handle, 0x100, (IntPtr)(int)key, IntPtr.Zero);
+            Deliver(control, 0x100, (int)key);
+        }
+
+        /// <summary>
+        /// Types the characters into the focused control as the message loop delivers them (UI thread only).
+        /// </summary>
+        public static void Type(Control control, string text)
+        {
+            foreach (char character in text)
+            {
+                Deliver(control, 0x102, character);
+            }
+        }
+
+        private static void Deliver(Control control, int messageId, int parameter)
+        {
+            Message message = Message.Create(control.Handle, messageId, (IntPtr)parameter, IntPtr.Zero);
             if (control.PreProcessControlMessage(ref message) != PreProcessControlState.MessageProcessed)
             {
                 typeof(Control).GetMethod("WndProc", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { message });

@@ -14,6 +14,7 @@ namespace KeyboardOverdrive.Common.LuaAPI
         {
             this.studio = studio;
             this.LuaEngine = studio.Environment;
+            studio.LuaInstanceChanged += Studio_LuaInstanceChanged;
         }
 
         /// <summary>
@@ -33,12 +34,27 @@ namespace KeyboardOverdrive.Common.LuaAPI
             if (Find(methodName) == null)
             {
                 QuickStartInternal.Entries.Add(new QuickStartInternal.QuickStartEntry(studio, methodName));
+                QuickStartInternal.RaiseEntriesChanged();
             }
         }
 
         public void UnregisterMethod(string methodName)
         {
-            QuickStartInternal.Entries.Remove(Find(methodName));
+            if (QuickStartInternal.Entries.Remove(Find(methodName)))
+            {
+                QuickStartInternal.RaiseEntriesChanged();
+            }
+        }
+
+        /// <summary>
+        /// The functions go with the Lua state they were registered in.
+        /// </summary>
+        private void Studio_LuaInstanceChanged(LuaNetStudio sender, Lua newInstance)
+        {
+            if (QuickStartInternal.Entries.RemoveAll(entry => entry.StudioForm == studio) > 0)
+            {
+                QuickStartInternal.RaiseEntriesChanged();
+            }
         }
 
         private QuickStartInternal.QuickStartEntry Find(string methodName)

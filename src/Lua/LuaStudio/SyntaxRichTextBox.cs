@@ -67,6 +67,20 @@ namespace KeyboardOverdrive.Controls
         /// </summary>
         public int CurrentPage { get; private set; }
 
+        /// <summary>
+        /// The text shown. Text set from outside replaces the page shown, which keeps what it showed.
+        /// </summary>
+        public override string Text
+        {
+            get { return base.Text; }
+            set
+            {
+                WriteTextToPage(CurrentPage, base.Text);
+                CurrentPage = -1;
+                base.Text = value;
+            }
+        }
+
         public void AddPage(TextPage page)
         {
             pages.Add(page);
@@ -87,16 +101,16 @@ namespace KeyboardOverdrive.Controls
             {
                 return;
             }
-            CurrentPage = index;
             Text = GetPage(index);
+            CurrentPage = index;
         }
 
         /// <summary>
-        /// Replaces the lines of a page (an index out of range is ignored).
+        /// Replaces the lines of the page shown; another index is ignored, as the text shown is not that page's.
         /// </summary>
         public void WriteTextToPage(int index, string text)
         {
-            if (index < 0 || index >= pages.Count)
+            if (index < 0 || index >= pages.Count || index != CurrentPage)
             {
                 return;
             }
@@ -116,9 +130,13 @@ namespace KeyboardOverdrive.Controls
         {
             pages.RemoveAt(index);
             PageHasChanges.RemoveAt(index);
-            if (CurrentPage >= pages.Count)
+            if (CurrentPage == index)
             {
-                CurrentPage = pages.Count - 1;
+                CurrentPage = -1;
+            }
+            else if (CurrentPage > index)
+            {
+                CurrentPage--;
             }
         }
 
