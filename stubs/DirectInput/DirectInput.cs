@@ -213,6 +213,10 @@ namespace Microsoft.DirectX.DirectInput
         {
         }
 
+        public void Dispose()
+        {
+        }
+
         private static Dictionary<string, string[]> ReadState()
         {
             string path = Manager.StatePath;

@@ -10,6 +10,8 @@
  *           window MODULE TITLE...       the foreground window is now TITLE of MODULE
  *         Lines are delivered to the low-level hook procedures on the thread that
  *         installed them, whenever that thread calls into this library.
+ *         GetAsyncKeyState follows the keys delivered; GetKeyState, the calling thread's
+ *         view, only while one of the program's own windows is in front.
  * Output: the file named by KO_OUTPUT gets a line for every input sent (SendInput,
  *         SetCursorPos), every delivered event a hook swallowed, and every session,
  *         wallpaper or eject request.
@@ -99,6 +101,8 @@ static pthread_t hook_thread;
 static int hooks_installed, pumping;
 static long feed_offset;
 static unsigned char key_down[256];
+/* What the hook thread's GetKeyState sees: it follows key_down only while one of the program's own windows is in front. */
+static unsigned char thread_key_down[256];
 static POINT cursor;
 
 /* Foreign windows are named by the feed; the program's own handles get a row as it touches them. */
@@ -179,6 +183,8 @@ static int deliver_key(int vk, int up)
     key_down[vk & 255] = !up;
     if (generic)
         key_down[generic] = key_down[160 + (generic - 16) * 2] || key_down[161 + (generic - 16) * 2];
+    if (foreground < FOREIGN_BASE)
+        memcpy(thread_key_down, key_down, sizeof key_down);
     key_name(vk, name);
     if (swallowed)
         output("swallowed %s %s", up ? "up" : "down", name);
@@ -289,12 +295,13 @@ intptr_t CallNextHookEx(intptr_t hook, int code, uintptr_t wParam, intptr_t lPar
 int16_t GetKeyState(int vk)
 {
     ENTER;
-    RETURN((int16_t)(key_down[vk & 255] ? 0x8000 : 0));
+    RETURN((int16_t)(thread_key_down[vk & 255] ? 0x8000 : 0));
 }
 
 int16_t GetAsyncKeyState(int vk)
 {
-    return GetKeyState(vk);
+    ENTER;
+    RETURN((int16_t)(key_down[vk & 255] ? 0x8000 : 0));
 }
 
 uint32_t SendInput(uint32_t count, INPUT *inputs, int size)

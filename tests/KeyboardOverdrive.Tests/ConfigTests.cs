@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using KeyboardOverdrive;
 using KeyboardOverdrive.Common.Config;
 using KeyboardOverdrive.Macros.Serialized;
@@ -42,6 +43,21 @@ namespace KeyboardOverdrive.Tests
             SerialObjectArchive otherKey = new SerialObjectArchive(path, "key2");
             Assert.Empty(otherKey.GetDirectory(""));
             Assert.Null(otherKey.GetDeserializedObject("btw"));
+
+            // cut short, or held open by another program, the file is an error, not an empty archive
+            for (int i = 0; i < 4; i++)
+            {
+                archive.SaveSerializedObject("long" + i, Substitution("long" + i, string.Concat(Enumerable.Range(0, 100).Select(n => Guid.NewGuid()))));
+            }
+            byte[] whole = File.ReadAllBytes(path);
+            File.WriteAllBytes(path, whole.Take(whole.Length / 2).ToArray());
+            Assert.ThrowsAny<IOException>(() => new SerialObjectArchive(path, "key1"));
+            File.WriteAllBytes(path, whole);
+            using (File.Open(path, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+            {
+                Assert.ThrowsAny<IOException>(() => new SerialObjectArchive(path, "key1"));
+            }
+            Assert.Equal(6, new SerialObjectArchive(path, "key1").GetDirectory("").Length);
         }
 
         [Fact]

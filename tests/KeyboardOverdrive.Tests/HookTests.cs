@@ -22,7 +22,7 @@ namespace KeyboardOverdrive.Tests
                 HookManager.KeyDown += keyDown;
                 HookManager.ProtectedKeyUp += keyUp;
                 StandIn.TakeLog();
-                StandIn.Feed("down LShiftKey", "down A", "up A", "up LShiftKey", "down B");
+                StandIn.Feed("window notepad.exe Untitled - Notepad", "down LShiftKey", "down A", "up A", "up LShiftKey", "down B");
                 Win32.GetForegroundWindow();
                 HookManager.KeyDown -= keyDown;
                 HookManager.ProtectedKeyUp -= keyUp;

@@ -45,6 +45,7 @@ namespace KeyboardOverdrive.Tests
                 StandIn.Pump(1200);
                 Assert.NotNull(GameController.Controller);
                 Assert.Equal(4, GameController.Controller.ButtonCount);
+                Assert.Equal(-5000, GameController.Controller.Range.Min);
                 GameController.ButtonChanged += button;
                 GameController.PovDigital += pov;
                 GameController.AxisXChanged += axis;

@@ -223,14 +223,17 @@ namespace KeyboardOverdrive.Tests
                 SettingsTests.Control<CheckBox>(ApplicationContentPanel.ConfigPage, "Disable sticky key feature").Checked = false;
                 StandIn.Pump(1100);
                 StandIn.TakeLog();
-                StandIn.Press("LControlKey", "LControlKey", "K");
-                Assert.Equal(new[] { "swallowed up K" }, StandIn.TakeLog());
-                StandIn.Feed("down K");
-                StandIn.Press();
-                StandIn.Pump(600);
-                StandIn.Feed("up K");
-                StandIn.Press();
-                Assert.Equal(new[] { "swallowed down K", "send up K" }, StandIn.TakeLog());
+                StandIn.Press("LControlKey", "LControlKey", "K", "LControlKey", "LControlKey", "L");
+                Assert.Equal(new[] { "swallowed up K", "swallowed up L" }, StandIn.TakeLog());
+                foreach (string key in new[] { "K", "L" })
+                {
+                    StandIn.Feed("down " + key);
+                    StandIn.Press();
+                    StandIn.Pump(600);
+                    StandIn.Feed("up " + key);
+                    StandIn.Press();
+                }
+                Assert.Equal(new[] { "swallowed down K", "send up K", "swallowed down L", "send up L" }, StandIn.TakeLog());
             });
         }
     }

@@ -8,7 +8,7 @@ namespace KeyboardOverdrive.Common.Config {
         }
 
         public override string ReadLine() {
-            String str = null;
+            String str = EndOfStream ? null : "";
 
             while(!EndOfStream) {
                 Char c = Convert.ToChar(Peek());

@@ -139,6 +139,7 @@ namespace KeyboardOverdrive.Macros
             StringSubstitution macro = ((StringSubstitution)Configuration.StringSubstitutionConfigFile.GetDeserializedObject(args.Text));
             if (macro == null)
             {
+                renameOldFilename = null;
                 throw new Exception("StringSubstitution not found: " + args.Text);
             }
 
@@ -585,8 +586,7 @@ namespace KeyboardOverdrive.Macros
 
             foreach (Macro macro in jobList)
             {
-                macro.Enabled = false;
-                macroList.Remove(macro);
+                RemoveMacro(macro);
             }
 
             jobList.Clear();
@@ -719,7 +719,7 @@ namespace KeyboardOverdrive.Macros
                 }
                 catch (Exception e)
                 {
-                    MessageBox.Show(ApplicationForm.Singleton, e.Message + Environment.NewLine + e.StackTrace, "Exception");
+                    MessageBox.Show(e.Message + Environment.NewLine + e.StackTrace, "Exception");
                 }
             }
         }

@@ -3,6 +3,7 @@ using KeyboardOverdrive.Forms;
 using Microsoft.DirectX.DirectInput;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using LuaInterface;
 using System.Windows.Forms;
 using System.Reflection;
@@ -340,6 +341,7 @@ namespace KeyboardOverdrive.Common.LuaAPI
             }
             catch (Exception)
             {
+                Controller.joystick.Dispose();
                 return null;
             }
 
@@ -692,7 +694,7 @@ namespace KeyboardOverdrive.Common.LuaAPI
         {
             get
             {
-                return joystick.Properties.GetRange(ParameterHow.ById, (int)joystick.DeviceInformation.DeviceType);
+                return joystick.Properties.GetRange(ParameterHow.ById, joystick.Objects.Cast<DeviceObjectInstance>().First(doi => (doi.ObjectId & (int)DeviceObjectTypeFlags.Axis) != 0).ObjectId);
             }
         }
 

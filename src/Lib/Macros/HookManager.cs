@@ -222,19 +222,19 @@ namespace KeyboardOverdrive.Monitor
         private static Keys CurrentModifiers()
         {
             Keys modifiers = Keys.None;
-            if (Win32.GetKeyState(VK_SHIFT) < 0)
+            if (Win32.GetAsyncKeyState(VK_SHIFT) < 0)
             {
                 modifiers |= Keys.Shift;
             }
-            if (Win32.GetKeyState(VK_CONTROL) < 0)
+            if (Win32.GetAsyncKeyState(VK_CONTROL) < 0)
             {
                 modifiers |= Keys.Control;
             }
-            if (Win32.GetKeyState(VK_MENU) < 0)
+            if (Win32.GetAsyncKeyState(VK_MENU) < 0)
             {
                 modifiers |= Keys.Alt;
             }
-            if (Win32.GetKeyState(VK_LWIN) < 0 || Win32.GetKeyState(VK_RWIN) < 0)
+            if (Win32.GetAsyncKeyState(VK_LWIN) < 0 || Win32.GetAsyncKeyState(VK_RWIN) < 0)
             {
                 modifiers |= WindowsModifier;
             }

@@ -142,6 +142,7 @@ namespace KeyboardOverdrive.Macros
         {
             SetKeySticky(key, false);
             recentCtrlPress = false;
+            pendingStickyKey = key;
 
             timerQueueKeyUp.Enabled = true;
 

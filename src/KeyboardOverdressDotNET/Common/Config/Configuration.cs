@@ -315,17 +315,17 @@ namespace KeyboardOverdrive.Common.Config
 
         public static string ArrayToString(string[] array, string sep)
         {
-            string ret = "";
+            string ret = null;
             if (array != null)
             {
                 foreach (string item in array)
                 {
-                    if (!(ret.Equals("")))
+                    if (ret != null)
                         ret += sep;
                     ret += item;
                 }
             }
-            return ret;
+            return ret ?? "";
         }
 
     }

@@ -175,6 +175,7 @@ namespace KeyboardOverdrive.Common.Config
 
         /// <summary>
         /// Reads the archive; a missing file, or one written with another key, holds no entry.
+        /// A file that can't be read, or that ends before its entries do, is an error.
         /// </summary>
         private void Load()
         {
@@ -183,9 +184,9 @@ namespace KeyboardOverdrive.Common.Config
                 return;
             }
 
+            byte[] file = File.ReadAllBytes(archivePath);
             try
             {
-                byte[] file = File.ReadAllBytes(archivePath);
                 using (Aes aes = CreateCipher())
                 {
                     byte[] iv = new byte[16];
@@ -214,7 +215,7 @@ namespace KeyboardOverdrive.Common.Config
             {
                 entries.Clear();
             }
-            catch (IOException)
+            catch (IOException e) when (!(e is EndOfStreamException))
             {
                 entries.Clear();
             }

@@ -205,6 +205,7 @@ namespace KeyboardOverdrive.Macros
                 return;
 
             _disposed = true;
+            HookManager.CompletedKeyPress -= new KeyEventHandler(HookManager_CompletedKeyPress);
 
             //Send the Unload callback before we cleanup
             OnMacroUnload();
@@ -458,7 +459,7 @@ namespace KeyboardOverdrive.Macros
                 PovPosition pendingPosition = (PovPosition)(args.ActualPovEvent.Value);
                 HandlePovUp(args.ActualPovEvent.PadID, args.Position, pendingPosition);
             }
-            else if (isDownEvent)
+            else if (!args.Released && isDownEvent)
             {
                 HandlePovDown(args.ActualPovEvent.PadID, args.Position, args.PreviousPosition);
             }
@@ -820,13 +821,13 @@ namespace KeyboardOverdrive.Macros
             int displaceX = System.Convert.ToInt32((System.Math.Pow(AppConfigPanel.MaxDisplacement, exponentX))) * ((horizontalDisplacment < 0) ? (-1) : 1);
             int displaceY = System.Convert.ToInt32((System.Math.Pow(AppConfigPanel.MaxDisplacement, exponentY))) * ((verticalDisplacment < 0) ? (-1) : 1);
 
-            if (displaceX > 0)
+            if (displaceX != 0)
             {
-                displaceX -= 1;
+                displaceX -= System.Math.Sign(displaceX);
             }
-            if (displaceY > 0)
+            if (displaceY != 0)
             {
-                displaceY -= 1;
+                displaceY -= System.Math.Sign(displaceY);
             }
 
             if ((displaceX != 0) || (displaceY != 0))
