@@ -36,6 +36,7 @@ namespace KeyboardOverdrive.Panels
         private ListBox listBoxQuickLaunch;
 
         public event EventHandler RecentScriptOpened;
+        private LuaNetStudio subscribedStudio;
         public LuaNetStudio Studio
         {
             get
@@ -442,8 +443,11 @@ namespace KeyboardOverdrive.Panels
 //      Selected Env in environment selection box
         private void listBoxEnvironmentSelect_SelectedIndexChanged(object sender, EventArgs e)
         {
-            Studio.ScriptFilesChanged -= Studio_ScriptFilesChanged;
-            Studio.LuaInstanceChanged -= Studio_LuaInstanceChanged;
+            if (subscribedStudio != null)
+            {
+                subscribedStudio.ScriptFilesChanged -= Studio_ScriptFilesChanged;
+                subscribedStudio.LuaInstanceChanged -= Studio_LuaInstanceChanged;
+            }
 
             bool enabled = (listBoxEnvironmentSelect.SelectedItem != null);
             if (enabled)
@@ -458,8 +462,12 @@ namespace KeyboardOverdrive.Panels
             buttonDelete.Enabled = enabled;
             buttonEditScript.Enabled = enabled;
 
-            Studio.ScriptFilesChanged += Studio_ScriptFilesChanged;
-            Studio.LuaInstanceChanged += Studio_LuaInstanceChanged;
+            subscribedStudio = Studio;
+            if (subscribedStudio != null)
+            {
+                subscribedStudio.ScriptFilesChanged += Studio_ScriptFilesChanged;
+                subscribedStudio.LuaInstanceChanged += Studio_LuaInstanceChanged;
+            }
             LoadQuickStartList();
         }
 //      Add script environment
@@ -625,7 +633,16 @@ namespace KeyboardOverdrive.Panels
                     return;
                 }
                 
-                Directory.Move(oldFullPath, newFullPath);
+                try
+                {
+                    Directory.Move(oldFullPath, newFullPath);
+                }
+                catch (Exception)
+                {
+                    MessageBox.Show(ApplicationForm.Singleton, "The script environment name you provided, is invalid. Trying removing special characters.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    LuaRename_Click(runningState); // recursive
+                    return;
+                }
                 environment.StudioForm.ChangeEnvironment(newFullPath, runningState);
                 listBoxEnvironmentSelect.RenameEnvironment((string) selected, inputForm.NameText);
             }
@@ -649,7 +666,8 @@ namespace KeyboardOverdrive.Panels
         private void listBoxQuickLaunch_MouseDoubleClick(object sender, MouseEventArgs e)
         {
           // Launch!
-            LaunchQuickStart();
+            if (listBoxQuickLaunch.SelectedIndex >= 0)
+                LaunchQuickStart();
         }
 
         private void LoadQuickStartList()

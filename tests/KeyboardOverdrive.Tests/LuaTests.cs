@@ -148,13 +148,80 @@ namespace KeyboardOverdrive.Tests
                 Assert.Empty(quickLaunch.Items);
 
                 toolbar.Items.Cast<ToolStripItem>().Single(item => item.Text == "Disable Environment").PerformClick();
-                SettingsTests.Answer("Rename Script Environment", null, "OK", "Rename Environment", "", "OK", "Error", null, "OK", "Rename Environment", "Quicker", "OK");
+                SettingsTests.Answer("Rename Script Environment", null, "OK", "Rename Environment", "", "OK", "Error", null, "OK", "Rename Environment", "x/y", "OK", "Error", null, "OK", "Rename Environment", "Quicker", "OK");
                 panel.LuaRename_Click();
                 Assert.True(studio.IsLuaRunning);
                 Assert.Equal(new[] { "qa" }, quickLaunch.Items.Cast<string>());
 
                 SettingsTests.Answer("Remove Settings", null, "OK");
                 panel.LuaRemove_Click();
+            });
+        }
+
+        [Fact]
+        public void TheTabFollowsOnlyTheSelectedEnvironmentWhoseEditorRenamesDeletesAndReplaces()
+        {
+            StandIn.Run(() =>
+            {
+                Assert.NotNull(StandIn.Program);
+                LuaScriptPanel panel = ApplicationContentPanel.ScriptPage;
+                ApplicationContentPanel.Singleton.SelectScriptsTab();
+                foreach (string name in new[] { "Left", "Right" })
+                {
+                    SettingsTests.Answer("Add Environment", null, "OK", "Add Environment", name, "OK");
+                    panel.LuaAdd_Click();
+                }
+                string left = Path.Combine(Configuration.ConfigFolderPath + "ScriptConsoles", "Left");
+                File.WriteAllText(Path.Combine(left, "one.lua"), "a = 'a'");
+                File.WriteAllText(Path.Combine(left, "two.lua"), "");
+                File.WriteAllText(Path.Combine(left, "lua.config"), "one.lua\ntwo.lua\n");
+                ListBox environments = panel.Controls.Find("listBoxEnvironmentSelect", true).OfType<ListBox>().Single();
+                ListBox scripts = panel.Controls.Find("listBoxScriptOrder", true).OfType<ListBox>().Single();
+                environments.SelectedItem = "Left";
+                LuaNetStudio studio = panel.Studio;
+                studio.StartEnvironment();
+                environments.SelectedItem = "Right";
+
+                studio.Show();
+                ToolStripItem rename = studio.Controls.OfType<ToolStrip>().SelectMany(strip => strip.Items.Cast<ToolStripItem>()).Single(item => item.Text == "Rename");
+                SettingsTests.Answer("Rename Script", "two", "OK", "Error", null, "OK", "Rename Script", null, "OK", "Rename Script", "three", "OK");
+                rename.PerformClick();
+                rename.PerformClick();
+                rename.PerformClick();
+                Assert.Equal(new[] { "three.lua", "two.lua" }, studio.GetScriptFiles().Select(Path.GetFileName));
+                Assert.Empty(scripts.Items);
+
+                StandIn.WhenOpen<FindReplaceForm>(form => true, form =>
+                {
+                    TextBox[] boxes = form.Controls.OfType<TextBox>().ToArray();
+                    boxes[0].Text = "a";
+                    boxes[1].Text = "ab";
+                    form.Controls.OfType<Button>().Single(button => button.Text == "Replace All").PerformClick();
+                    form.Close();
+                });
+                studio.Controls.OfType<ToolStrip>().SelectMany(strip => strip.Items.Cast<ToolStripItem>()).Single(item => item.Text == "Find & Replace").PerformClick();
+                Assert.Equal("ab = 'ab'", studio.Editor.Text);
+                studio.Controls.OfType<ToolStrip>().SelectMany(strip => strip.Items.Cast<ToolStripItem>()).Single(item => item.Text == "Save Script").PerformClick();
+                studio.Close();
+
+                environments.SelectedIndex = -1;
+                ToolStrip toolbar = panel.Controls.Find("toolStrip1", true).OfType<ToolStrip>().Single();
+                Assert.False(toolbar.Items.Cast<ToolStripItem>().Single(item => item.Text == "Rename script environment").Enabled);
+                environments.SelectedItem = "Left";
+                scripts.SelectedIndex = 1;
+                SettingsTests.Answer("Confirm Deletion", null, "Yes");
+                ((Button)panel.Controls.Find("buttonDelete", true).Single()).PerformClick();
+                StandIn.Pump(300);
+                studio.Close();
+                Assert.Equal(new[] { "three.lua" }, studio.GetScriptFiles().Select(Path.GetFileName));
+                Assert.False(File.Exists(Path.Combine(left, "two.lua")));
+
+                foreach (string name in new[] { "Right", "Left" })
+                {
+                    environments.SelectedItem = name;
+                    SettingsTests.Answer("Remove Settings", null, "OK");
+                    panel.LuaRemove_Click();
+                }
             });
         }
 
@@ -180,10 +247,13 @@ namespace KeyboardOverdrive.Tests
                     "timers.lua", "function ring(name) print('ring') end\n"
                         + "CreateTimer('kept', 100, 'ring'):Start()\n"
                         + "stopped = CreateTimer('stopped', 100, 'ring')\nstopped:Start()\nstopped:Stop()\n");
+                LuaEnvironment other = Start("OtherTimers", "timers.lua", "function ring(name) print('other') end\nCreateTimer('kept', 100000, 'ring')\n");
                 Assert.Equal("", ConsoleText(environment.StudioForm));
                 StandIn.Pump(400);
                 Assert.Equal("ring" + Environment.NewLine, ConsoleText(environment.StudioForm));
+                Assert.Equal("", ConsoleText(other.StudioForm));
                 environment.Close();
+                other.Close();
             });
         }
 

@@ -99,7 +99,8 @@ namespace KeyboardOverdrive.Tests
         }
 
         /// <summary>
-        /// Closes the program, if it was started (UI thread only).
+        /// Closes the program, if it was started, and disposes the script editors that it keeps hidden:
+        /// Mono's finalizer of their tool strips would touch the display after it has gone (UI thread only).
         /// </summary>
         public static void Close()
         {
@@ -108,6 +109,10 @@ namespace KeyboardOverdrive.Tests
                 KeyboardOverdrive.Program.ExitForced = true;
                 program.Close();
                 program.Dispose();
+            }
+            foreach (KeyboardOverdrive.Classes.LuaEnvironment environment in (System.Collections.IEnumerable)typeof(KeyboardOverdrive.Classes.LuaEnvironment).GetField("instanceList", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null))
+            {
+                environment.StudioForm.Dispose();
             }
         }
 

@@ -164,7 +164,7 @@ namespace KeyboardOverdrive.Source.Lua_API {
         }
 
         public bool IsPressed(int index) {
-            return Buttons[index];
+            return joystick != null && Buttons[index];
         }
     }
 }

@@ -13,7 +13,8 @@ namespace KeyboardOverdrive.Common.LuaAPI {
                 TimeSpan timeout = TimeSpan.FromMilliseconds(timeoutMilliseconds);
                 service.Start();
                 service.WaitForStatus(ServiceControllerStatus.Running, timeout);
-            } catch {
+            } finally {
+                service.Close();
             }
         }
         /// <summary>
@@ -25,7 +26,8 @@ namespace KeyboardOverdrive.Common.LuaAPI {
                 TimeSpan timeout = TimeSpan.FromMilliseconds(timeoutMilliseconds);
                 service.Stop();
                 service.WaitForStatus(ServiceControllerStatus.Stopped, timeout);
-            } catch {
+            } finally {
+                service.Close();
             }
         }
         /// <summary>
@@ -37,7 +39,8 @@ namespace KeyboardOverdrive.Common.LuaAPI {
                 int millisec1 = Environment.TickCount;
                 TimeSpan timeout = TimeSpan.FromMilliseconds(timeoutMilliseconds);
 
-                service.Stop();
+                if (service.Status != ServiceControllerStatus.Stopped)
+                    service.Stop();
                 service.WaitForStatus(ServiceControllerStatus.Stopped, timeout);
 
                 // count the rest of the timeout
@@ -46,7 +49,8 @@ namespace KeyboardOverdrive.Common.LuaAPI {
 
                 service.Start();
                 service.WaitForStatus(ServiceControllerStatus.Running, timeout);
-            } catch {
+            } finally {
+                service.Close();
             }
         }
     }

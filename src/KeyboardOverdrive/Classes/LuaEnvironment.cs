@@ -519,7 +519,7 @@ namespace KeyboardOverdrive.Classes
 		public string TypeOf(object check)
 		{
 
-			return check.GetType().ToString();
+			return check == null ? "nil" : check.GetType().ToString();
 		}
 		public void PrintLine(string message)
 		{
@@ -568,9 +568,9 @@ namespace KeyboardOverdrive.Classes
 				Logger.WriteToLog("default.log", "CreateTimer: " + timerName + ", " + interval + ", " + callbackName);
 				return luaTimer;
 			}
-			catch
+			catch (Exception e)
 			{
-				throw new LuaException(timerName + ": Error creating timer");
+				throw new LuaException(timerName + ": Error creating timer: " + e.Message);
 			}
 		}
 		public LuaTimer GetTimer(string timerName)
@@ -592,7 +592,7 @@ namespace KeyboardOverdrive.Classes
 		#region Private Functions
 
 		private static List<LuaEnvironment> instanceList = new List<LuaEnvironment>();
-		private static Hashtable timerTable = new Hashtable();
+		private Hashtable timerTable = new Hashtable();
 		private QuickStart quickStart;
 		private void RegFunc(string functionName)
 		{

@@ -111,11 +111,11 @@ namespace KeyboardOverdrive.Forms
         {
             RichTextBox editor = owner.Editor;
             editor.Select(0, 0);
-            int count = 0;
-            while (FindNext() && count <= editor.Text.Length)
+            int end = 0;
+            while (FindNext() && editor.SelectionStart >= end)
             {
                 editor.SelectedText = textBoxReplace.Text;
-                count++;
+                end = editor.SelectionStart;
             }
         }
     }

@@ -733,7 +733,7 @@ namespace KeyboardOverdrive.Forms
 			
 			DialogResult result = MessageBox.Show("Would you like to save the changes to this macro's scripts?",
 			                "Save Macro Scripts",
-			                MessageBoxButtons.YesNo,
+			                MessageBoxButtons.YesNoCancel,
 			                MessageBoxIcon.Question,
 			                MessageBoxDefaultButton.Button1);
 
@@ -1632,8 +1632,18 @@ namespace KeyboardOverdrive.Forms
 
 				if (!newName.EndsWith(".lua", true, null))
 					newName += ".lua";
+				if (newName.Equals(oldName))
+					return;
 
-				File.Move(this.ScriptPath + Path.DirectorySeparatorChar + oldName, this.ScriptPath + Path.DirectorySeparatorChar + newName);
+				try
+				{
+					File.Move(this.ScriptPath + Path.DirectorySeparatorChar + oldName, this.ScriptPath + Path.DirectorySeparatorChar + newName);
+				}
+				catch (Exception err)
+				{
+					MessageBox.Show(this, err.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+					return;
+				}
 				this.toolStripComboBoxScriptSelect.Items[index] = newName;
 				RenameScriptInConfig(index, newName);
 			}
@@ -2906,6 +2916,7 @@ namespace KeyboardOverdrive.Forms
 			{
 				CheckDeleteRequest(this, new EventArgs());
 			}
+			this.firstShown = false;
 		}
 
 		private void CheckDeleteRequest(object sender, EventArgs e)

@@ -41,8 +41,9 @@ namespace KeyboardOverdrive.Common {
             start.Arguments = arguments;
             start.CreateNoWindow = true;
             try {
-                var proc = Process.Start(start);
-                proc.WaitForExit();
+                using (var proc = Process.Start(start)) {
+                    proc.WaitForExit();
+                }
             }
             catch (Win32Exception) {
                 // we didn't have administrator privileges
