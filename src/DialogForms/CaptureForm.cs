@@ -26,7 +26,6 @@ namespace KeyboardOverdrive.DialogForms
             this.InputType = CaptureInputType.None;
             this.PovValue =PovPosition.Center;
             this.PovPadId = 0;
-            this.FormClosed += new FormClosedEventHandler(CaptureForm_FormClosed);
 
             if (allowDigital)
             {
@@ -76,6 +75,7 @@ namespace KeyboardOverdrive.DialogForms
             HookManager.MouseDown -= new MouseEventHandler(HookManager_MouseDown);
 
             GameController.ButtonChanged -= new GameControllerButtonEventHandler(GameController_ButtonChanged);
+            GameController.PovChanged -= new GameControllerPovEventHandler(GameController_PovChanged);
             GameController.AxisRXChanged -= new GameControllerAxisEventHandler(GameController_AxisRXChanged);
             GameController.AxisRYChanged -= new GameControllerAxisEventHandler(GameController_AxisRYChanged);
             GameController.AxisRZChanged -= new GameControllerAxisEventHandler(GameController_AxisRZChanged);

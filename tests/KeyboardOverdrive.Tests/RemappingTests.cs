@@ -62,8 +62,11 @@ namespace KeyboardOverdrive.Tests
                 RemappingPanel panel = ApplicationContentPanel.RemappingPage;
                 ApplicationContentPanel.Singleton.SelectRemappingTab();
                 panel.GridView.CurrentCell = panel.GridView[2, panel.GridView.NewRowIndex];
+                FieldInfo povHandlers = typeof(GameController).GetField("povPad", BindingFlags.Static | BindingFlags.NonPublic);
+                int povHandlerCount = ((System.Delegate)povHandlers.GetValue(null)).GetInvocationList().Length;
 
                 Capture(panel, 3, "down LShiftKey", "down N", "up N", "up LShiftKey");
+                Assert.Equal(povHandlerCount, ((System.Delegate)povHandlers.GetValue(null)).GetInvocationList().Length);
                 DataGridViewRow row = panel.GridView.Rows.Cast<DataGridViewRow>().Single(r => "Keyboard [Shift-N]".Equals(r.Cells[2].Value));
                 panel.GridView.CurrentCell = row.Cells[2];
                 Capture(panel, 6, "down M", "up M");
@@ -116,8 +119,16 @@ namespace KeyboardOverdrive.Tests
                 StandIn.Press("J");
                 Assert.Equal(new[] { "send down K", "swallowed down J", "swallowed up J" }, StandIn.TakeLog());
 
+                // an input that another row maps already is refused
+                GridTests.Pick(grid, 2, grid.NewRowIndex, new[] { "Shift" }, "Keyboard", "U");
+                GridTests.Pick(grid, 2, grid.NewRowIndex, new[] { "Shift" }, "Keyboard", "U");
+                Assert.Single(grid.Rows.Cast<DataGridViewRow>(), r => "Keyboard [Shift-U]".Equals(r.Cells[2].Value));
+                grid.CancelEdit();
+                grid.EndEdit();
+
                 grid.ClearSelection();
                 row.Cells[2].Selected = true;
+                grid.Rows.Cast<DataGridViewRow>().Single(r => "Keyboard [Shift-U]".Equals(r.Cells[2].Value)).Cells[2].Selected = true;
                 grid.DeleteSelectedRows();
             });
         }

@@ -128,14 +128,23 @@ namespace KeyboardOverdrive.Tests
                 ApplicationContentPanel.Singleton.SelectConfigTab();
                 Answer("Create Scope", "Games", "OK");
                 All<Button>(settings).Single(button => button.Name == "buttonAddScope").PerformClick();
-                Configuration.ScopesConfigFile.SaveSerializedObject("Games.doom", new ProgramScope("doom", "", true, false));
+                Answer("Create Scope", "Ga.mes2", "OK");
+                All<Button>(settings).Single(button => button.Name == "buttonAddScope").PerformClick();
+                Assert.Contains("Games2", Configuration.ScopesConfigFile.GetDirectory("Games"));
+                Configuration.ScopesConfigFile.SaveSerializedObject("Games.my.doom", new ProgramScope("my.doom", "", true, false));
                 Configuration.StringSubstitutionConfigFile.SaveSerializedObject("gg", new StringSubstitution("gg", "good game", true, new System.Collections.Generic.Dictionary<string, string> { { "ScopeName", "Games" } }));
 
                 ListBox scopes = All<ListBox>(settings).First(list => list.Items.Contains("Games"));
                 scopes.SelectedItem = "Games";
-                Answer("Rename Scope", "Play", "OK");
+                Answer("Rename Scope", "Games2", "OK", "Error", null, "OK", "Rename Scope", "Play", "OK");
                 All<Button>(settings).Single(button => button.Name == "buttonRenameScope").PerformClick();
-                Assert.Equal(new[] { "Play", "Play.doom" }, Configuration.ScopesConfigFile.GetDirectory("").Where(n => n.StartsWith("Play") || n.StartsWith("Games")));
+                Assert.Equal(new[] { "Games2", "Play", "Play.my.doom" }, Configuration.ScopesConfigFile.GetDirectory("").Where(n => n.StartsWith("Play") || n.StartsWith("Games")));
+                ListBox programs = All<ListBox>(settings).Single(list => list.Name == "listBoxPrograms");
+                Assert.Equal(new[] { "my.doom" }, programs.Items.Cast<string>());
+                programs.SelectedItem = "my.doom";
+                Answer("Program", null, "OK");
+                All<Button>(settings).Single(button => button.Name == "buttonEditProgameListEntry").PerformClick();
+                Assert.Equal(new[] { "Play", "Play.my.doom" }, Configuration.ScopesConfigFile.GetDirectory("Play"));
                 Assert.Equal("Play", ((StringSubstitution)Configuration.StringSubstitutionConfigFile.GetDeserializedObject("gg")).Properties["ScopeName"]);
                 foreach (Control tab in new Control[] { ApplicationContentPanel.StringSubstitutionPage, ApplicationContentPanel.RemappingPage })
                 {
@@ -149,6 +158,9 @@ namespace KeyboardOverdrive.Tests
                 All<Button>(settings).Single(button => button.Name == "buttonDeleteScope").PerformClick();
                 Assert.Empty(Configuration.ScopesConfigFile.GetDirectory("Play"));
                 Assert.Null(Configuration.StringSubstitutionConfigFile.GetDeserializedObject("gg"));
+                scopes.SelectedItem = "Games2";
+                Answer("Delete Scope", null, "OK");
+                All<Button>(settings).Single(button => button.Name == "buttonDeleteScope").PerformClick();
             });
         }
 

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using KeyboardOverdrive.Common.Config;
 using KeyboardOverdrive.Common.Controls;
@@ -126,6 +127,8 @@ namespace KeyboardOverdrive.Tests
             StandIn.Run(() =>
             {
                 Assert.NotNull(StandIn.Program);
+                Configuration.StringSubstitutionConfigFile.SaveSerializedObject("aka", new StringSubstitution("aka", "also known as", true, Options("")));
+                ApplicationContentPanel.StringSubstitutionPage.LoadStringSubstitutions();
                 Clipboard.SetText("Kind regards, Ann");
                 StandIn.WhenOpen<TextDialog>(dialog => true, dialog =>
                 {
@@ -141,7 +144,16 @@ namespace KeyboardOverdrive.Tests
 
                 Assert.Equal(new[] { "send down LControlKey", "send down C" }, Sent(StandIn.TakeLog()));
                 Assert.Equal("Kind regards, Ann", ((StringSubstitution)Configuration.StringSubstitutionConfigFile.GetDeserializedObject("kr")).ReplaceText);
+
+                // the added row has its options, so that the scope filter can tell it apart
+                Configuration.ScopesConfigFile.CreateEmptyObject("Filtered");
+                ToolStripComboBox filter = (ToolStripComboBox)typeof(StringSubstitutionPanel).GetField("toolStripComboBoxScopeFilter", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ApplicationContentPanel.StringSubstitutionPage);
+                filter.SelectedItem = "Filtered";
+                Assert.DoesNotContain(ApplicationContentPanel.StringSubstitutionPage.GridView.Rows.Cast<DataGridViewRow>(), row => "kr".Equals(row.Cells[1].Value));
+                filter.SelectedItem = "<All Programs>";
+                Configuration.ScopesConfigFile.DeleteObject("Filtered");
                 Configuration.StringSubstitutionConfigFile.DeleteObject("kr");
+                Configuration.StringSubstitutionConfigFile.DeleteObject("aka");
             });
         }
 

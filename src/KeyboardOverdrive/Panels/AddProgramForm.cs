@@ -85,7 +85,11 @@ namespace KeyboardOverdrive.Forms
         {
             get
             {
-                string name = Path.GetFileNameWithoutExtension(textBoxName.Text.Trim());
+                string name = Path.GetFileName(textBoxName.Text.Trim());
+                if (name.EndsWith(".exe", StringComparison.OrdinalIgnoreCase))
+                {
+                    name = name.Substring(0, name.Length - 4);
+                }
                 return new ProgramScope(name, textBoxTitle.Text, radioMatchName.Checked, checkBoxWildcard.Checked);
             }
         }
@@ -93,7 +97,7 @@ namespace KeyboardOverdrive.Forms
         private void Input_Changed(object sender, EventArgs e)
         {
             textBoxTitle.Enabled = checkBoxWildcard.Enabled = radioMatchTitle.Checked;
-            buttonOk.Enabled = Scope.Name.Length > 0 && (radioMatchName.Checked || textBoxTitle.Text.Length > 0);
+            buttonOk.Enabled = textBoxName.Text.IndexOfAny(Path.GetInvalidPathChars()) < 0 && Scope.Name.Length > 0 && (radioMatchName.Checked || textBoxTitle.Text.Length > 0);
         }
     }
 }

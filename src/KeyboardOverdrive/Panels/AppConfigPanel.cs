@@ -151,7 +151,7 @@ namespace KeyboardOverdrive.Panels
 			{
 				if(scope.Contains("."))
 				{
-					string[] parts = scope.Split('.');
+					string[] parts = scope.Split(new char[] { '.' }, 2);
 					if(parts[0].Equals(curScope))
 					{
 						listBoxPrograms.Items.Add(parts[1]);
@@ -290,7 +290,7 @@ namespace KeyboardOverdrive.Panels
                 string scopeName = textBox.InputText;
                 scopeName = scopeName.Replace("\\", "").Replace("?", "").Replace("/", "").Replace("|", "");
                 scopeName = scopeName.Replace("*", "").Replace(":", "").Replace("\"", "").Replace(">", "");
-                scopeName = scopeName.Replace("<", "");
+                scopeName = scopeName.Replace("<", "").Replace(".", "");
                 if (!listBoxScopes.Items.Contains(scopeName))
                 {
                     SerialObjectArchive archive = Configuration.ScopesConfigFile;
@@ -327,6 +327,17 @@ namespace KeyboardOverdrive.Panels
 			{
 				
 				string scopeName = textBox.InputText;
+				scopeName = scopeName.Replace("\\", "").Replace("?", "").Replace("/", "").Replace("|", "");
+				scopeName = scopeName.Replace("*", "").Replace(":", "").Replace("\"", "").Replace(">", "");
+				scopeName = scopeName.Replace("<", "").Replace(".", "");
+				if (listBoxScopes.Items.Contains(scopeName))
+				{
+					MessageBox.Show(ApplicationForm.Singleton,
+						"A program with that name already exists",
+						"Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+					buttonRenameScope_Click(sender, e);
+					return;
+				}
 				
 				SerialObjectArchive archive = Configuration.ScopesConfigFile;
 				string[] programs = archive.GetDirectory("");
@@ -338,7 +349,7 @@ namespace KeyboardOverdrive.Panels
 					}
 					else if(program.StartsWith(oldName + "."))
 					{
-						string[] split = program.Split('.');
+						string[] split = program.Split(new char[] { '.' }, 2);
 						archive.RenameFile(program, scopeName + "." + split[1]);
 					}
 				}

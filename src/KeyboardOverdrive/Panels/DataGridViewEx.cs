@@ -133,14 +133,16 @@ namespace KeyboardOverdrive.Common.Controls
         {
             EndEdit();
             List<DataGridViewRow> rows = SelectedRowList();
+            bool deleted = false;
             foreach (DataGridViewRow row in rows)
             {
                 if (ConfirmDelete(row))
                 {
                     Rows.Remove(row);
+                    deleted = true;
                 }
             }
-            if (rows.Count > 0 && RowsDeleted != null)
+            if (deleted && RowsDeleted != null)
             {
                 RowsDeleted(this, EventArgs.Empty);
             }

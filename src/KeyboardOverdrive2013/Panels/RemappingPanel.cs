@@ -168,7 +168,7 @@ namespace KeyboardOverdrive.Panels
                 DialogResult importDialogResult = System.Windows.Forms.DialogResult.No;
 
                 RemappingPropertySheet propertySheet = (RemappingPropertySheet)dataViewMappings.GetPropertyDataSheet(GridView.Rows[e.RowIndex]);
-                if (propertySheet == null || propertySheet.ScriptText != null && !propertySheet.ScriptText.Equals(""))
+                if (propertySheet != null && propertySheet.ScriptText != null && !propertySheet.ScriptText.Equals(""))
                 {
                     importDialogResult = MessageBox.Show("You have scripts attached to this macro from when this macro was previously set to a script remapping."
                         + " If you change  this macro back to a script remapping, these events will be enabled again."
@@ -244,7 +244,7 @@ namespace KeyboardOverdrive.Panels
             {
                 for (int i = 0; i < ((DataGridView)GridView).Rows.Count; ++i)
                 {
-                    DataGridViewCell cell = ((DataGridView)GridView).Rows[i].Cells[1];
+                    DataGridViewCell cell = ((DataGridView)GridView).Rows[i].Cells[2];
                     if (cell.RowIndex != e.RowIndex)
                     {
                         string value = (string)cell.Value;

@@ -394,7 +394,7 @@ namespace KeyboardOverdrive.Panels {
 				e.Value = GridView.OriginalObjects.GetValue(1);
 				e.ParsingApplied = true;
 			}
-			if (!textWithoutSpaces.Equals(text)) {
+			else if (!textWithoutSpaces.Equals(text)) {
 				e.Value = textWithoutSpaces;
 				e.ParsingApplied = true;
 			}
@@ -710,6 +710,7 @@ namespace KeyboardOverdrive.Panels {
 					string nameWithoutSpaces = nameWithSpaces.Replace(" ", "");
 
 					dataViewStringReplace.GridView.Rows.Add(true, nameWithoutSpaces, text);
+					dataViewStringReplace.SetPropertyDataSheet(dataViewStringReplace.GridView.Rows[dataViewStringReplace.GridView.Rows.Count - 2], new StringReplacePropertySheet());
 					SaveRow(dataViewStringReplace.GridView.Rows[dataViewStringReplace.GridView.Rows.Count - 2]);
 					return true;
 				} else {
