@@ -183,7 +183,8 @@ namespace KeyboardOverdrive.Tests
                 environments.SelectedItem = "Right";
 
                 studio.Show();
-                ToolStripItem rename = studio.Controls.OfType<ToolStrip>().SelectMany(strip => strip.Items.Cast<ToolStripItem>()).Single(item => item.Text == "Rename");
+                Func<string, ToolStripItem> tool = text => studio.Controls.OfType<ToolStrip>().SelectMany(strip => strip.Items.Cast<ToolStripItem>()).Single(item => item.Text == text);
+                ToolStripItem rename = tool("Rename");
                 SettingsTests.Answer("Rename Script", "two", "OK", "Error", null, "OK", "Rename Script", null, "OK", "Rename Script", "three", "OK");
                 rename.PerformClick();
                 rename.PerformClick();
@@ -199,9 +200,9 @@ namespace KeyboardOverdrive.Tests
                     form.Controls.OfType<Button>().Single(button => button.Text == "Replace All").PerformClick();
                     form.Close();
                 });
-                studio.Controls.OfType<ToolStrip>().SelectMany(strip => strip.Items.Cast<ToolStripItem>()).Single(item => item.Text == "Find & Replace").PerformClick();
+                tool("Find & Replace").PerformClick();
                 Assert.Equal("ab = 'ab'", studio.Editor.Text);
-                studio.Controls.OfType<ToolStrip>().SelectMany(strip => strip.Items.Cast<ToolStripItem>()).Single(item => item.Text == "Save Script").PerformClick();
+                tool("Save Script").PerformClick();
                 studio.Close();
 
                 environments.SelectedIndex = -1;
