@@ -62,7 +62,7 @@ namespace KeyboardOverdrive.Tests
                 RemappingPanel panel = ApplicationContentPanel.RemappingPage;
                 ApplicationContentPanel.Singleton.SelectRemappingTab();
                 panel.GridView.CurrentCell = panel.GridView[2, panel.GridView.NewRowIndex];
-                FieldInfo povHandlers = typeof(GameController).GetField("povPad", BindingFlags.Static | BindingFlags.NonPublic);
+                FieldInfo povHandlers = typeof(GameController).GetField("povChanged", BindingFlags.Static | BindingFlags.NonPublic);
                 int povHandlerCount = ((System.Delegate)povHandlers.GetValue(null)).GetInvocationList().Length;
 
                 Capture(panel, 3, "down LShiftKey", "down N", "up N", "up LShiftKey");

@@ -82,7 +82,7 @@ namespace KeyboardOverdrive.Common {
 
             for(int i = 0; i < 10; i++) {
                 int tmp;
-                result = DeviceIoControl(hVolume, (int)FSCTL_LOCK_VOLUME, null, 0, null, 0, out tmp, System.IntPtr.Zero);
+                result = DeviceIoControl(hVolume, FSCTL_LOCK_VOLUME, null, 0, null, 0, out tmp, System.IntPtr.Zero);
                 if(result == true) {
                     break;
                 } else {
@@ -92,20 +92,20 @@ namespace KeyboardOverdrive.Common {
 
             if(result == true) {
                 int tmp;
-                result = DeviceIoControl(hVolume, (int)FSCTL_DISMOUNT_VOLUME, null, 0, null, 0, out tmp, System.IntPtr.Zero);
+                result = DeviceIoControl(hVolume, FSCTL_DISMOUNT_VOLUME, null, 0, null, 0, out tmp, System.IntPtr.Zero);
                 if(result == true) {
                     WaitForMediaRemoval = true;
 
                     byte[] arrInBuf = new byte[1];
-                    arrInBuf[0] = (Byte)0;
+                    arrInBuf[0] = 0;
                     int tmp2;
-                    result = DeviceIoControl(hVolume, (int)IOCTL_STORAGE_MEDIA_REMOVAL,
+                    result = DeviceIoControl(hVolume, IOCTL_STORAGE_MEDIA_REMOVAL,
                                     arrInBuf, 1,
                                     null, 0, out tmp2,
                                     System.IntPtr.Zero);
 
                     if(result == true) {
-                        result = DeviceIoControl(hVolume, (int)IOCTL_STORAGE_EJECT_MEDIA, null, 0, null, 0, out tmp, System.IntPtr.Zero);
+                        result = DeviceIoControl(hVolume, IOCTL_STORAGE_EJECT_MEDIA, null, 0, null, 0, out tmp, System.IntPtr.Zero);
                     }
                 }
             }

@@ -87,7 +87,7 @@ namespace KeyboardOverdrive.Macros
                 DataGridViewRow[] filteredRows = ApplicationContentPanel.RemappingPage.FilteredRows;
 
                 //Merge the rows in to a single DataGridViewRow[]
-                System.Collections.Generic.List<DataGridViewRow> mergedRows = new System.Collections.Generic.List<DataGridViewRow>();
+                List<DataGridViewRow> mergedRows = new List<DataGridViewRow>();
                 foreach (DataGridViewRow row in gridViewRows)
                 {
                     mergedRows.Add(row);
@@ -786,7 +786,7 @@ namespace KeyboardOverdrive.Macros
 
         private bool RemapControllerEvent(int buttonID, bool isUpEvent)
         {
-            string fromButtonID = ((buttonID + 1)).ToString();
+            string fromButtonID = (buttonID + 1).ToString();
             if (!remapping.FromInput.EndsWith(" " + fromButtonID))
             {
                 return false;

@@ -17,9 +17,9 @@ namespace KeyboardOverdrive.Common.Config {
                     break;
                 }
                 if(str == null) {
-                    str = "" + Convert.ToChar(c);
+                    str = "" + c;
                 } else {
-                    str += "" + Convert.ToChar(c);
+                    str += c;
                 }
                 Read();
             }

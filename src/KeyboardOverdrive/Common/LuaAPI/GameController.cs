@@ -11,7 +11,7 @@ using System.Reflection;
 namespace KeyboardOverdrive.Common.LuaAPI
 {
     /// <summary>
-    /// This class represents POV so that 0 = Up, 1 = UpRight,..anyway
+    /// This class represents a raw POV value: -1 when centred, else hundredths of a degree (see PovPosition)
     /// </summary>
     public class GameControllerPovEventArgs : EventArgs
     {
@@ -110,7 +110,7 @@ namespace KeyboardOverdrive.Common.LuaAPI
         private static GameControllerAxisEventHandler axisSliderAChanged;
         private static GameControllerAxisEventHandler axisSliderBChanged;
 
-        private static GameControllerPovEventHandler povPad;
+        private static GameControllerPovEventHandler povChanged;
 
         private static GameControllerButtonEventHandler buttonChanged;
 
@@ -123,7 +123,7 @@ namespace KeyboardOverdrive.Common.LuaAPI
 
         static GameController()
         {
-            povPad += new GameControllerPovEventHandler(SimulatedPovUpDown);
+            povChanged += new GameControllerPovEventHandler(SimulatedPovUpDown);
         }
 
         #region events
@@ -134,8 +134,8 @@ namespace KeyboardOverdrive.Common.LuaAPI
         /// </summary>
         public static event GameControllerPovEventHandler PovChanged
         {
-            add { povPad += value; }
-            remove { povPad -= value; }
+            add { povChanged += value; }
+            remove { povChanged -= value; }
         }
 
         /// <summary>
@@ -511,7 +511,7 @@ namespace KeyboardOverdrive.Common.LuaAPI
                             Controller.IdleTime = 0;
 
                         Logger.WriteToLog("default.log", "PovButtonStateChange: " + i + ", " + povs[i]);
-                        ProtectedInvoke(povPad, new GameControllerPovEventArgs(i, povs[i]));
+                        ProtectedInvoke(povChanged, new GameControllerPovEventArgs(i, povs[i]));
                     }
                 }
             }
@@ -562,7 +562,7 @@ namespace KeyboardOverdrive.Common.LuaAPI
 
             //The previous position should be assigned a Released = true event 
             if (PreviousPosition != PovPosition.Center)
-                povDigital(sender, new GameControllerDigitalPovEventArgs(true, (PovPosition)PreviousPosition, args));
+                povDigital(sender, new GameControllerDigitalPovEventArgs(true, PreviousPosition, args));
 
             //The most recent position should have a corresponding Released = false event
             if (NewPosition != PovPosition.Center)
