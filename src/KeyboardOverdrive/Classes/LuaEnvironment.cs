@@ -32,11 +32,11 @@ namespace KeyboardOverdrive.Classes
 		/// <returns>LuaEnvironment that has ownership of this LuaInstance.</returns>
 		public static LuaEnvironment FindEnvironment(Lua instance)
 		{
-			foreach (LuaEnvironment studioForm in instanceList)
+			foreach (LuaEnvironment environment in instanceList)
 			{
-				if (studioForm.StudioForm.Environment == instance)
+				if (environment.StudioForm.Environment == instance)
 				{
-					return studioForm;
+					return environment;
 				}
 			}
 			return null;
@@ -46,11 +46,11 @@ namespace KeyboardOverdrive.Classes
 		{
 			bool result = false;
 			DialogResult dialogResult = DialogResult.None;
-			foreach (LuaEnvironment studioForm in instanceList)
+			foreach (LuaEnvironment environment in instanceList)
 			{
-				if (studioForm.StudioForm.IsUnSaved)
+				if (environment.StudioForm.IsUnSaved)
 				{
-					if ((forced == true) || (studioForm.InMemoryOnly == true) || (studioForm == ApplicationContentPanel.RemappingPage.MacroScriptEnvironment))
+					if ((forced == true) || (environment.InMemoryOnly == true) || (environment == ApplicationContentPanel.RemappingPage.MacroScriptEnvironment))
 					{
 						dialogResult = MessageBox.Show("Would you like to save your script changes?", "Exit Program", MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1);
 					}
@@ -64,17 +64,17 @@ namespace KeyboardOverdrive.Classes
 			}
 			if (result == false)
 			{
-				foreach (LuaEnvironment studioForm in instanceList)
+				foreach (LuaEnvironment environment in instanceList)
 				{
-					if (studioForm == ApplicationContentPanel.RemappingPage.MacroScriptEnvironment)
+					if (environment == ApplicationContentPanel.RemappingPage.MacroScriptEnvironment)
 					{
 						MacroManager.ShutdownAllMacros();
 					}
-					if ((studioForm.InMemoryOnly == false) && (studioForm.StudioForm.IsUnSaved == true) && (dialogResult == DialogResult.Yes))
+					if ((environment.InMemoryOnly == false) && (environment.StudioForm.IsUnSaved == true) && (dialogResult == DialogResult.Yes))
 					{
-						studioForm.StudioForm.SaveAll();
+						environment.StudioForm.SaveAll();
 					}
-					studioForm.Close();
+					environment.Close();
 				}
 			}
 			return result;

@@ -1750,17 +1750,17 @@ namespace KeyboardOverdrive.Forms
 		}
 
 
-		private TextHandler _loadPage = null;
+		private TextHandler pageLoaded = null;
 
 		public event TextHandler PageLoaded
 		{
 			add
 			{
-				this._loadPage = (TextHandler)Delegate.Combine(this._loadPage, value);
+				this.pageLoaded += value;
 			}
 			remove
 			{
-				this._loadPage = (TextHandler)Delegate.Remove(this._loadPage, value);
+				this.pageLoaded -= value;
 			}
 		}
 
@@ -1772,12 +1772,11 @@ namespace KeyboardOverdrive.Forms
 				this.InTextUpdate = true;
 				this.Editor.WriteTextToPage(_previousSelectedIndex, richTextEditor.Text);
 				this.Editor.LoadPage(index);
-				string s = (string)this.toolStripComboBoxScriptSelect.ComboBox.Items[index];
+				string pageName = (string)this.toolStripComboBoxScriptSelect.ComboBox.Items[index];
 
-				if (_loadPage != null)
+				if (pageLoaded != null)
 				{
-					TextArgs ta = new TextArgs(s);
-					_loadPage(this, ta);
+					pageLoaded(this, new TextArgs(pageName));
 				}
 
 				this.toolStripButtonRename.Enabled = this.toolStripButtonDelete.Enabled = this.deleteToolStripMenuItem.Enabled = this.renameToolStripMenuItem.Enabled = true;

@@ -32,8 +32,7 @@ namespace KeyboardOverdrive.Common.LuaAPI
                 if (entry == null)
                     return stoppedElapsed;
 
-                DateTime expireTime = entry.ExpireTime;
-                return GetElapsedTime(expireTime);
+                return GetElapsedTime(entry.ExpireTime);
             }
         }
 
@@ -42,10 +41,8 @@ namespace KeyboardOverdrive.Common.LuaAPI
             TimeSpan timeLeft = whenToStop - DateTime.Now;
             if (timeLeft.TotalMilliseconds < 0) { return 0; }
 
-            int interval = Convert.ToInt32(timeLeft.TotalMilliseconds);
-            int elapsed = Interval - interval;
-
-            return elapsed;
+            int remaining = Convert.ToInt32(timeLeft.TotalMilliseconds);
+            return Interval - remaining;
         }
 
         public LuaTimer(Lua luaEngine, int interval, string callback)
@@ -70,8 +67,7 @@ namespace KeyboardOverdrive.Common.LuaAPI
             QueueEntry entry = TimerForm.GetQueuedCallback(new DelayExpiredCallback(Callback));
             if (entry != null)
             {
-                DateTime expireTime = entry.ExpireTime;
-                stoppedElapsed = GetElapsedTime(expireTime);
+                stoppedElapsed = GetElapsedTime(entry.ExpireTime);
                 if (stoppedElapsed >= Interval)
                 {
                     stoppedElapsed = 0;
