@@ -8,7 +8,7 @@ namespace KeyboardOverdrive.Controls
     /// </summary>
     public class ViewBox : TextBox
     {
-        #region Private private variables
+        #region Private variables
 
         private System.ComponentModel.IContainer components;
 

@@ -92,7 +92,7 @@ namespace KeyboardOverdrive.DialogForms
         #region Controller Event Handlers
         void GameController_PovChanged(object sender, GameControllerPovEventArgs args)
         {
-            if (args.Value != -1)
+            if ((PovPosition)args.Value != PovPosition.Center)
             {
                 this.InputType = CaptureInputType.ControllerPov;
                 this.PovPadId = args.PadID;

@@ -554,7 +554,7 @@ namespace KeyboardOverdrive.Forms
         /// <summary>
         /// Switch to the form from the hidden state
         /// </summary>
-        public void ShowNow3()
+        public void ShowNow()
         {
             if (this.WindowState != FormWindowState.Minimized)
             {
@@ -588,10 +588,10 @@ namespace KeyboardOverdrive.Forms
 
         public class TrayContextMenu : ContextMenu
         {
-            public TrayContextMenu(ApplicationContentPanel form, NotifyIcon tray)
+            public TrayContextMenu(ApplicationContentPanel contentPanel, NotifyIcon tray)
             {
                 this.tray = tray;
-                this.applicationContentPanel = form;
+                this.applicationContentPanel = contentPanel;
 
                 this.MenuItems.Add("Open", this.Open);
                 this.MenuItems[0].DefaultItem = true;

@@ -54,10 +54,10 @@ namespace KeyboardOverdrive.Panels
         private void tabControl_SelectedIndexChanged(object sender, EventArgs e)        {
             switch (this.tabControl.SelectedIndex)
             {
-                case (int)Tab.StringMacros:
+                case Tab.StringMacros:
                     this.stringSubstitutionPanel.Focus();
                     break;
-                case (int)Tab.KeyMappings:
+                case Tab.KeyMappings:
                     this.remappingPanel.Focus();
                     break;
                 default:
@@ -68,11 +68,11 @@ namespace KeyboardOverdrive.Panels
         public static PanelContainer Panels {
             get {
                 PanelContainer panels = new PanelContainer();
-                panels.Add((int)Tab.StartPage, "StartPage", Singleton.startPage);
-                panels.Add((int)Tab.StringMacros, "StringMacro", Singleton.stringSubstitutionPanel);
-                panels.Add((int)Tab.KeyMappings, "Remapping", Singleton.remappingPanel);
-                panels.Add((int)Tab.Scripts, "Script", Singleton.luaScriptPanel1);
-                panels.Add((int)Tab.Settings, "Config", Singleton.appConfigPanel);
+                panels.Add(Tab.StartPage, "StartPage", Singleton.startPage);
+                panels.Add(Tab.StringMacros, "StringMacro", Singleton.stringSubstitutionPanel);
+                panels.Add(Tab.KeyMappings, "Remapping", Singleton.remappingPanel);
+                panels.Add(Tab.Scripts, "Script", Singleton.luaScriptPanel1);
+                panels.Add(Tab.Settings, "Config", Singleton.appConfigPanel);
                 return panels;
             }
         }

@@ -143,27 +143,27 @@ namespace KeyboardOverdrive.Panels
         private void GridView_CellValueChanged(object sender, DataGridViewCellEventArgs e)
         {
             // When a "from" input is specified, default the "to" input to "Nothing" if not already set
-            if (e.ColumnIndex == 2 && ((DataGridView)GridView)[e.ColumnIndex, e.RowIndex].Value != null)
+            if (e.ColumnIndex == 2 && GridView[e.ColumnIndex, e.RowIndex].Value != null)
             {
-                if (((DataGridView)GridView)[3, e.RowIndex].Value == null || ((DataGridView)GridView)[3, e.RowIndex].Value.Equals(""))
+                if (GridView[3, e.RowIndex].Value == null || GridView[3, e.RowIndex].Value.Equals(""))
                 {
-                    ((DataGridView)GridView)[3, e.RowIndex].Value = "Nothing";
+                    GridView[3, e.RowIndex].Value = "Nothing";
                 }
             }
 
             // When either input is specified, change type to "Digital" if not already set
             if (e.ColumnIndex == 2 || e.ColumnIndex == 3)
             {
-                if (((DataGridView)GridView)[1, e.RowIndex].Value == null)
+                if (GridView[1, e.RowIndex].Value == null)
                 {
-                    ((DataGridView)GridView)[1, e.RowIndex].Value = "Digital";
+                    GridView[1, e.RowIndex].Value = "Digital";
                 }
             }
 
             // Switching to a script remapping, offer to erase previously attached scripts
             if (e.ColumnIndex == 3
-                && ((DataGridView)GridView)[3, e.RowIndex].Value != null
-                && ((DataGridView)GridView)[3, e.RowIndex].Value.Equals("Script"))
+                && GridView[3, e.RowIndex].Value != null
+                && GridView[3, e.RowIndex].Value.Equals("Script"))
             {
                 DialogResult importDialogResult = System.Windows.Forms.DialogResult.No;
 
@@ -213,7 +213,7 @@ namespace KeyboardOverdrive.Panels
             if (e.ColumnIndex == 3)
             {
                 // Edit the "from" input first if it is not specified yet
-                if (((DataGridView)GridView)[2, e.RowIndex].Value == null)
+                if (GridView[2, e.RowIndex].Value == null)
                 {
                     e.Cancel = true;
                     TimerForm.QueueCallback(10, new DelayExpiredCallback(EditCurrentRowFromField));
@@ -233,8 +233,8 @@ namespace KeyboardOverdrive.Panels
 
         private void EditCurrentRowFromField()
         {
-            ((DataGridView)GridView).CurrentCell = ((DataGridView)GridView)[2, ((DataGridView)GridView).CurrentRow.Index];
-            ((DataGridView)GridView).BeginEdit(true);
+            GridView.CurrentCell = GridView[2, GridView.CurrentRow.Index];
+            GridView.BeginEdit(true);
         }
 
 
@@ -242,21 +242,21 @@ namespace KeyboardOverdrive.Panels
         {
             if (e.ColumnIndex == 2 && GridView.EditingControl != null)
             {
-                for (int i = 0; i < ((DataGridView)GridView).Rows.Count; ++i)
+                for (int i = 0; i < GridView.Rows.Count; ++i)
                 {
-                    DataGridViewCell cell = ((DataGridView)GridView).Rows[i].Cells[2];
+                    DataGridViewCell cell = GridView.Rows[i].Cells[2];
                     if (cell.RowIndex != e.RowIndex)
                     {
                         string value = (string)cell.Value;
                         if (e.FormattedValue.Equals(value))
                         {
-                            ((DataGridView)GridView).EditingControl.ForeColor = Color.FromArgb(255, 0, 0);
+                            GridView.EditingControl.ForeColor = Color.FromArgb(255, 0, 0);
                             e.Cancel = true;
                             return;
                         }
                     }
                 }
-                ((DataGridView)GridView).EditingControl.ForeColor = Color.FromKnownColor(KnownColor.ControlText);
+                GridView.EditingControl.ForeColor = Color.FromKnownColor(KnownColor.ControlText);
             }
         }
 
@@ -277,7 +277,7 @@ namespace KeyboardOverdrive.Panels
         }
         private void GridView_DeleteRow(object sender, CancelEventArgs e)
         {
-            DataGridViewRow selectedRow = ((DataGridView)GridView).Rows[((DataGridView)GridView).CurrentCell.RowIndex];
+            DataGridViewRow selectedRow = GridView.Rows[GridView.CurrentCell.RowIndex];
             string fromInput = (string)selectedRow.Cells[2].Value;
             if (fromInput != null)
             {
@@ -337,10 +337,10 @@ namespace KeyboardOverdrive.Panels
             // Enable/disable the capture buttons
             toolStripButtonCapture.Enabled = !isMultiselect;
 
-            if (!isMultiselect && ((DataGridView)GridView).CurrentCell != null
-                && ((DataGridView)GridView)[2, ((DataGridView)GridView).CurrentCell.RowIndex].Value != null)
+            if (!isMultiselect && GridView.CurrentCell != null
+                && GridView[2, GridView.CurrentCell.RowIndex].Value != null)
             {
-                string currentValue = (String)((DataGridView)GridView)[2, ((DataGridView)GridView).CurrentCell.RowIndex].Value;
+                string currentValue = (String)GridView[2, GridView.CurrentCell.RowIndex].Value;
                 toolStripButtonCapture2.Enabled = !currentValue.Equals("");
             }
             else
@@ -348,13 +348,13 @@ namespace KeyboardOverdrive.Panels
                 toolStripButtonCapture2.Enabled = false;
             }
 
-            if (((DataGridView)GridView).CurrentCell != null)
+            if (GridView.CurrentCell != null)
             {
-                if (previousRowIndex == ((DataGridView)GridView).CurrentCell.RowIndex)
+                if (previousRowIndex == GridView.CurrentCell.RowIndex)
                 {
                     return;
                 }
-                previousRowIndex = ((DataGridView)GridView).CurrentCell.RowIndex;
+                previousRowIndex = GridView.CurrentCell.RowIndex;
             }
             InitializePropertiesForCurrentRow();
         }
@@ -387,11 +387,11 @@ namespace KeyboardOverdrive.Panels
         private void InitializePropertiesForCurrentRow()
         {
 
-            if (((DataGridView)GridView).CurrentCell == null
-                || ((DataGridView)GridView).RowCount == 0
-                || ((DataGridView)GridView).CurrentCell.RowIndex == ((DataGridView)GridView).RowCount - 1
-                || ((DataGridView)GridView).Rows[((DataGridView)GridView).CurrentCell.RowIndex].Cells[2].Value == null
-                || ((DataGridView)GridView).Rows[((DataGridView)GridView).CurrentCell.RowIndex].Cells[2].Value.Equals(""))
+            if (GridView.CurrentCell == null
+                || GridView.RowCount == 0
+                || GridView.CurrentCell.RowIndex == GridView.RowCount - 1
+                || GridView.Rows[GridView.CurrentCell.RowIndex].Cells[2].Value == null
+                || GridView.Rows[GridView.CurrentCell.RowIndex].Cells[2].Value.Equals(""))
             {
                 dataViewMappings.PropertyGrid.Items.Clear();
                 dataViewMappings.PropertyGrid.Refresh();
@@ -566,7 +566,7 @@ namespace KeyboardOverdrive.Panels
         /// </summary>
         public void LoadRemappings()
         {
-            ((DataGridView)GridView).Rows.Clear();
+            GridView.Rows.Clear();
 
             // purge invalid remappings that remain from a previous downloaded or beta tested profile.
             MacroManager.PurgeBadInputRemappings();
@@ -607,7 +607,7 @@ namespace KeyboardOverdrive.Panels
                         }
                         propertySheet.MatchDiangleEvents = System.Convert.ToBoolean(inputRemapping.Properties["MatchDiangleEvents"]);
 
-                        dataViewMappings.SetPropertyDataSheet(((DataGridView)GridView).Rows[((DataGridView)GridView).RowCount - 2], propertySheet);
+                        dataViewMappings.SetPropertyDataSheet(GridView.Rows[GridView.RowCount - 2], propertySheet);
                     }
                 }
                 catch (Exception ex)
@@ -616,7 +616,7 @@ namespace KeyboardOverdrive.Panels
                 }
 
             }
-            ((DataGridView)GridView).Sort(((DataGridView)GridView).Columns[2], ListSortDirection.Ascending);
+            GridView.Sort(GridView.Columns[2], ListSortDirection.Ascending);
         }
 
         void dataSheet_AttributeChanged(object sender, TextArgs args)
@@ -732,9 +732,9 @@ namespace KeyboardOverdrive.Panels
 
             remappingsDirectory.SaveSerializedObject(fileName, new InputRemapping(deviceFrom, deviceInputFrom, deviceTo, deviceInputTo, isAnalog, isEnabled, optionsList));
 
-            if (((DataGridView)GridView).Columns[2].HeaderCell.SortGlyphDirection == SortOrder.Ascending)
+            if (GridView.Columns[2].HeaderCell.SortGlyphDirection == SortOrder.Ascending)
             {
-                ((DataGridView)GridView).Sort(((DataGridViewPanel)dataViewMappings).GridView.Columns[2], ListSortDirection.Ascending);
+                GridView.Sort(((DataGridViewPanel)dataViewMappings).GridView.Columns[2], ListSortDirection.Ascending);
             }
         }
 
@@ -742,12 +742,12 @@ namespace KeyboardOverdrive.Panels
         {
             get
             {
-                if (((DataGridView)GridView).CurrentCell == null || ((DataGridView)GridView).Rows[((DataGridView)GridView).CurrentCell.RowIndex].Cells[2].Value == null)
+                if (GridView.CurrentCell == null || GridView.Rows[GridView.CurrentCell.RowIndex].Cells[2].Value == null)
                 {
                     return null;
                 }
 
-                string fromInput = (string)((DataGridView)GridView).Rows[((DataGridView)GridView).CurrentCell.RowIndex].Cells[2].Value;
+                string fromInput = (string)GridView.Rows[GridView.CurrentCell.RowIndex].Cells[2].Value;
                 return fromInput.Replace(" ", ".").Replace("]", "").Replace("[", "");
             }
         }
@@ -755,7 +755,7 @@ namespace KeyboardOverdrive.Panels
         private void AddMappingLine(bool isEnabled, string type, string from, string to)
         {
             object[] row = new object[] { isEnabled, type, from, to };
-            ((DataGridView)GridView).Rows.Add(row);
+            GridView.Rows.Add(row);
         }
 
         public RemappingPropertySheet GetCurrentPropertySheet()
@@ -910,19 +910,19 @@ namespace KeyboardOverdrive.Panels
             }
 
             // Add a new row for the user
-            if (((DataGridView)GridView).CurrentCell.RowIndex == ((DataGridView)GridView).RowCount - 1)
+            if (GridView.CurrentCell.RowIndex == GridView.RowCount - 1)
             {
                 int rowIndex = GridView.Rows.Add(new object[] { false, null, null, null });
-                ((DataGridView)GridView).CurrentCell = GridView.Rows[rowIndex].Cells[index];
+                GridView.CurrentCell = GridView.Rows[rowIndex].Cells[index];
 
             }
             else // Edit the currently selected row from the specified column
             {
-                ((DataGridView)GridView).CurrentCell = ((DataGridView)GridView)[index, ((DataGridView)GridView).CurrentCell.RowIndex];
+                GridView.CurrentCell = GridView[index, GridView.CurrentCell.RowIndex];
             }
 
 
-            string mappingFrom = (string)((DataGridView)GridView).Rows[((DataGridView)GridView).CurrentCell.RowIndex].Cells[2].Value;
+            string mappingFrom = (string)GridView.Rows[GridView.CurrentCell.RowIndex].Cells[2].Value;
             bool isMappingFromAxis = index == 3 && mappingFrom != null && mappingFrom.Contains("Axis");
             bool isEditingMappingFrom = index == 2;
             bool allowMouseKeyboard = isEditingMappingFrom || !isMappingFromAxis;
@@ -938,7 +938,7 @@ namespace KeyboardOverdrive.Panels
 
                 bool typeChanged = UpdateType("Analog");
 
-                DataGridViewRow row = ((DataGridView)GridView).Rows[((DataGridView)GridView).CurrentCell.RowIndex];
+                DataGridViewRow row = GridView.Rows[GridView.CurrentCell.RowIndex];
                 RemappingPropertySheet propertySheet = (RemappingPropertySheet)dataViewMappings.GetPropertyDataSheet(row);
                 if (propertySheet == null)
                 {
@@ -970,14 +970,14 @@ namespace KeyboardOverdrive.Panels
 
                 Keys shiftMask = unchecked((Keys)(captureForm.Key & Keys.KeyCode));
                 value += shiftMask + "]";
-                if (this.IsAlreadyMapped(((DataGridView)GridView).CurrentCell, value))
+                if (this.IsAlreadyMapped(GridView.CurrentCell, value))
                 {
                     MessageBox.Show(ApplicationForm.Singleton, "That input is already mapped in another macro", "Invlid Input", MessageBoxButtons.OK, MessageBoxIcon.Stop);
                     GridView.BeginEdit(false);
                     return;
                 }
 
-                DataGridViewRow row = ((DataGridView)GridView).Rows[((DataGridView)GridView).CurrentCell.RowIndex];
+                DataGridViewRow row = GridView.Rows[GridView.CurrentCell.RowIndex];
                 bool typeChanged = UpdateType("Digital");
                 row.Cells[index].Value = value;
                 if (typeChanged && index == 2)
@@ -1009,14 +1009,14 @@ namespace KeyboardOverdrive.Panels
                 }
                 value += "]";
 
-                if (IsAlreadyMapped(((DataGridView)GridView).CurrentCell, value))
+                if (IsAlreadyMapped(GridView.CurrentCell, value))
                 {
                     MessageBox.Show(ApplicationForm.Singleton, "That input is already mapped in another macro", "Invlid Input", MessageBoxButtons.OK, MessageBoxIcon.Stop);
                     GridView.BeginEdit(false);
                     return;
                 }
 
-                DataGridViewRow row = ((DataGridView)GridView).Rows[((DataGridView)GridView).CurrentCell.RowIndex];
+                DataGridViewRow row = GridView.Rows[GridView.CurrentCell.RowIndex];
                 bool typeChanged = UpdateType("Digital");
                 row.Cells[index].Value = value;
                 if (typeChanged && index == 2)
@@ -1029,14 +1029,14 @@ namespace KeyboardOverdrive.Panels
             else if (captureForm.InputType == CaptureInputType.ControllButton)
             {
                 value = "Controller [Button " + (captureForm.ControllerButtonIndex + 1) + "]";
-                if (IsAlreadyMapped(((DataGridView)GridView).CurrentCell, value))
+                if (IsAlreadyMapped(GridView.CurrentCell, value))
                 {
                     MessageBox.Show(ApplicationForm.Singleton, "That input is already mapped in another macro", "Invlid Input", MessageBoxButtons.OK, MessageBoxIcon.Stop);
                     GridView.BeginEdit(false);
                     return;
                 }
 
-                DataGridViewRow row = ((DataGridView)GridView).Rows[((DataGridView)GridView).CurrentCell.RowIndex];
+                DataGridViewRow row = GridView.Rows[GridView.CurrentCell.RowIndex];
                 bool typeChanged = UpdateType("Digital");
                 row.Cells[index].Value = value;
                 if (typeChanged && index == 2)
@@ -1046,16 +1046,16 @@ namespace KeyboardOverdrive.Panels
                 this.queuedCurrentValue = value;
                 GridView.CellBeginEdit += new DataGridViewCellCancelEventHandler(GridView_CellBeginEditWait);
             }
-            else if (captureForm.InputType == CaptureInputType.ControllerPov && ((DataGridView)GridView).CurrentCell.ColumnIndex == 2)
+            else if (captureForm.InputType == CaptureInputType.ControllerPov && GridView.CurrentCell.ColumnIndex == 2)
             {
                 value = "Controller [POV " + captureForm.PovValue + "]";
-                if (IsAlreadyMapped(((DataGridView)GridView).CurrentCell, value))
+                if (IsAlreadyMapped(GridView.CurrentCell, value))
                 {
                     MessageBox.Show(ApplicationForm.Singleton, "That input is already mapped to another macro", "Invlid Input", MessageBoxButtons.OK, MessageBoxIcon.Stop);
                     GridView.BeginEdit(false);
                     return;
                 }
-                DataGridViewRow row = ((DataGridView)GridView).Rows[((DataGridView)GridView).CurrentCell.RowIndex];
+                DataGridViewRow row = GridView.Rows[GridView.CurrentCell.RowIndex];
                 bool typeChanged = UpdateType("Digital");
                 row.Cells[index].Value = value;
                 if (typeChanged && index == 2)
@@ -1113,21 +1113,21 @@ namespace KeyboardOverdrive.Panels
 
             // Clear the filters and just filter them again. Too much junk to keep a reference to
             // the previously filtered rows thus the math operations are just as expensive from a developer point of view.
-            ((DataGridView)GridView).Rows.AddRange(filteredRows.ToArray());
+            GridView.Rows.AddRange(filteredRows.ToArray());
             filteredRows.Clear();
             GridView.ReSort();
 
             if (!filterName.Equals("<All Programs>"))
             {
-                for (int i = ((DataGridView)GridView).Rows.Count - 2; i >= 0; --i)
+                for (int i = GridView.Rows.Count - 2; i >= 0; --i)
                 {
-                    RemappingPropertySheet propertySheet = ((RemappingPropertySheet)dataViewMappings.GetPropertyDataSheet(((DataGridView)GridView).Rows[i]));
+                    RemappingPropertySheet propertySheet = ((RemappingPropertySheet)dataViewMappings.GetPropertyDataSheet(GridView.Rows[i]));
                     if (propertySheet == null)
                         throw new Exception("Datasheet missing");
                     if (!propertySheet.Scope.Equals(filterName))
                     {
-                        DataGridViewRow row = ((DataGridView)GridView).Rows[i];
-                        ((DataGridView)GridView).Rows.Remove(row);
+                        DataGridViewRow row = GridView.Rows[i];
+                        GridView.Rows.Remove(row);
                         filteredRows.Add(row);
                     }
                 }
@@ -1135,9 +1135,9 @@ namespace KeyboardOverdrive.Panels
                 GridView.ReSort();
             }
 
-            if (((DataGridView)GridView).RowCount > 0)
+            if (GridView.RowCount > 0)
             {
-                ((DataGridView)GridView).CurrentCell = ((DataGridView)GridView)[0, 0];
+                GridView.CurrentCell = GridView[0, 0];
                 InitializePropertiesForCurrentRow();
             }
 

@@ -265,7 +265,7 @@ namespace KeyboardOverdrive.Panels {
 			}
 
 			UpdateSize();
-			SizeChanged += RemappingPanel_SizeChanged;
+			SizeChanged += StringSubstitutionPanel_SizeChanged;
 
 			// Fix autowrap for new rows
 			dataViewStringReplace.RowsDefaultCellStyle.WrapMode = DataGridViewTriState.True;
@@ -515,7 +515,7 @@ namespace KeyboardOverdrive.Panels {
 			InitializePropertiesForCurrentRow();
 		}
 
-		private void RemappingPanel_SizeChanged(object sender, EventArgs e)
+		private void StringSubstitutionPanel_SizeChanged(object sender, EventArgs e)
 		{
 			UpdateSize();
 		}
