@@ -10,9 +10,9 @@ namespace KeyboardOverdrive.Classes
         public SpectrumColor(int nanometerWavelength)
         {
             if (nanometerWavelength < 350 && nanometerWavelength != 0)
-                throw new Exception("povEvent can not be less than 350, unless it's zero");
+                throw new Exception("Wavelength can not be less than 350, unless it's zero");
             if (nanometerWavelength > 780)
-                throw new Exception("povEvent can not be greater than 780");
+                throw new Exception("Wavelength can not be greater than 780");
             double r, g, b;
             if (nanometerWavelength >= 350 && nanometerWavelength <= 439)
             {

@@ -139,7 +139,7 @@ namespace KeyboardOverdrive.Macros
                 //If we can't find it, maybe GridView has not initialized, fall back to the config files.
                 if (row == null)
                 {
-                    Logger.WriteToLog("default.log", "Debug: GridView not initialized, getting UserEnabled povEvent from config files");
+                    Logger.WriteToLog("default.log", "Debug: GridView not initialized, getting UserEnabled value from config files");
 
                     Serialized.InputRemapping remapping = (Serialized.InputRemapping)Common.Config.Configuration.RemappingConfigFile.GetDeserializedObject(this.Filename);
 
