@@ -281,16 +281,25 @@ namespace KeyboardOverdrive.Panels
 		}
 		#endregion
 
+        /// <summary>
+        /// Removes what a scope name can't hold: characters not allowed in file names, and periods,
+        /// which part a scope from its programs in the scopes archive.
+        /// </summary>
+        private static string CleanScopeName(string scopeName)
+        {
+            scopeName = scopeName.Replace("\\", "").Replace("?", "").Replace("/", "").Replace("|", "");
+            scopeName = scopeName.Replace("*", "").Replace(":", "").Replace("\"", "").Replace(">", "");
+            scopeName = scopeName.Replace("<", "").Replace(".", "");
+            return scopeName;
+        }
+
         public string CreateNewScope()
         {
             TextDialog textBox = new TextDialog("Create Scope");
             DialogResult result = textBox.ShowDialog();
             if (result == DialogResult.OK)
             {
-                string scopeName = textBox.InputText;
-                scopeName = scopeName.Replace("\\", "").Replace("?", "").Replace("/", "").Replace("|", "");
-                scopeName = scopeName.Replace("*", "").Replace(":", "").Replace("\"", "").Replace(">", "");
-                scopeName = scopeName.Replace("<", "").Replace(".", "");
+                string scopeName = CleanScopeName(textBox.InputText);
                 if (!listBoxScopes.Items.Contains(scopeName))
                 {
                     SerialObjectArchive archive = Configuration.ScopesConfigFile;
@@ -326,10 +335,7 @@ namespace KeyboardOverdrive.Panels
 			if(result == DialogResult.OK)
 			{
 				
-				string scopeName = textBox.InputText;
-				scopeName = scopeName.Replace("\\", "").Replace("?", "").Replace("/", "").Replace("|", "");
-				scopeName = scopeName.Replace("*", "").Replace(":", "").Replace("\"", "").Replace(">", "");
-				scopeName = scopeName.Replace("<", "").Replace(".", "");
+				string scopeName = CleanScopeName(textBox.InputText);
 				if (listBoxScopes.Items.Contains(scopeName))
 				{
 					MessageBox.Show(ApplicationForm.Singleton,
